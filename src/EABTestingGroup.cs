@@ -1,0 +1,5 @@
+public enum EABTestingGroup
+{
+    A,
+    B,
+}

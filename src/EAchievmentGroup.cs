@@ -1,0 +1,13 @@
+public enum EAchievmentGroup
+{
+    Novice,
+    Duke,
+    Emperor,
+    Crusade,
+    Duelist,
+    Greenhorn,
+    Brute,
+    Warlord,
+    Carnage,
+    Brawler,
+}

@@ -1,0 +1,9 @@
+public enum EAggregation
+{
+    FavouriteSpells,
+    RecruitedWarriors,
+    ConstructedBuildings,
+    UnlockedItems,
+    UpgradedItems,
+    CollectedStars,
+}

@@ -1,0 +1,6 @@
+public enum EAttackType
+{
+    Normal1,
+    Normal2,
+    Rare,
+}

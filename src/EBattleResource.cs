@@ -1,0 +1,11 @@
+public enum EBattleResource
+{
+    Unknown = -1,
+    ChaosFood = 0,
+    Rage,
+    OrderFood,
+    Faith,
+    Diamond,
+    Gold,
+    MAX,
+}

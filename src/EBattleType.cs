@@ -1,0 +1,6 @@
+public enum EBattleType
+{
+    Normal,
+    Survival,
+    EndlessSurvival,
+}

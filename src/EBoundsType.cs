@@ -1,0 +1,8 @@
+public enum EBoundsType
+{
+    Unknown,
+    GroundCircle,
+    BoundingSphere,
+    GroundRectangle,
+    BoundingBox,
+}

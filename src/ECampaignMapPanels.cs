@@ -1,0 +1,8 @@
+public enum ECampaignMapPanels
+{
+    None,
+    BattleDescriptionPanel,
+    PowerupPanel,
+    PurchasePanel,
+    HonoursPanel,
+}

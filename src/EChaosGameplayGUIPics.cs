@@ -1,0 +1,13 @@
+public enum EChaosGameplayGUIPics
+{
+    ResourcesPanel,
+    TroopsPanel,
+    MissionsBtn,
+    TimeIndicatorArrow,
+    AttackBtn,
+    DefenseBtn,
+    AttackBtnInactive,
+    DefenseBtnInactive,
+    TimeIndicator,
+    BtnSurrender,
+}

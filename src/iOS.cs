@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class iOS
+{
+	public static bool IsiPad()
+	{
+		return false;
+	}
+}
