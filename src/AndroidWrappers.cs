@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using FixMath.NET;
 using AmazonCommon;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Global = Global;
 
 public class Balistics
 {

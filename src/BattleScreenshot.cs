@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using CielaSpike;
-using Engine.Common;
-using Engine.Common.Editor;
-using Engine.Utility;
 
 
 /// <summary> Makes screenshot and writes it in png file </summary>

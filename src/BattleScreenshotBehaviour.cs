@@ -1,10 +1,6 @@
 using System.IO;
 using System.Collections;
 using UnityEngine;
-using CielaSpike;
-using Engine.Common;
-using Engine.Common.Editor;
-using Engine.Utility;
 
 
 /// <summary> Makes screenshot and encodes it as png </summary>

@@ -1,5 +1,3 @@
-using Engine.Utility;
-using Engine.Common.XMLables;
 
 
 /// <summary> Some statistics about everything, like placed buildings, actions performed and resources spent.

@@ -1,5 +1,3 @@
-using Engine.Utility;
-using Engine.Common.XMLables;
 
 
 public delegate void TimeOfDayHandler(EDayTime eDayTime);

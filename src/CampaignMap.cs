@@ -1,11 +1,10 @@
 using System.Collections;
 using UnityEngine;
-using DRAROTO;
 using Prime31;
-using P31RestKit;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Consts = Global.Consts;
 
 public class CampaignMap : Stage
 {

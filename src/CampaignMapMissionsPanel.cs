@@ -1,5 +1,5 @@
 using UnityEngine;
-using Global;
+using static Global;
 
 /// <summary>
 /// Campaign-map variant of the missions panel: left button picks difficulty, right button shows

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Global;
+using static Global;
 
 /// <summary>
 /// Black bars that slide in at the top and bottom during the tutorial, with a skip button,

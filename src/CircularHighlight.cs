@@ -1,5 +1,5 @@
 using UnityEngine;
-using Global;
+using static Global;
 
 /// <summary>
 /// Shine that sweeps along a line across a button once per animation cycle and stays hidden for the

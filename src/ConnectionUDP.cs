@@ -54,7 +54,7 @@ public class ConnectionUDP : Connection {
 					if ( Global.Consts.DetailedLogs ) {
 						Global.Log( "Reconnecting..." );
 					}
-					string dotted_IP = "203.0.113.10";
+					string dotted_IP = m_clientEndPoint.Address.ToString(); // the action server that ActionServerInfo named
 					IPEndPoint serverIPEndpoint = new IPEndPoint( IPAddress.Parse( dotted_IP ), Global.Consts.ActionServer.PortUDP );
 					m_udpClient = new UdpClient();
 					m_udpClient.Connect( serverIPEndpoint );

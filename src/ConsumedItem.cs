@@ -1,7 +1,3 @@
-using Engine.Common.XMLables;
-using Engine.Common;
-using Engine.Utility;
-using XMLib;
 
 
 public class ConsumedItem

@@ -1,5 +1,3 @@
-using Engine.Common;
-using Engine.Utility;
 
 
 /// <summary> Number text with animation </summary>

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using XMLib;
-using Engine.Common;
-using Engine.Common.Editor;
-using Engine.Utility;
 
 public class DailyRewardPanel : Panel
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FixMath.NET;
 
 /// <summary>
 /// This is the soul of a warrior who was killed in battle.

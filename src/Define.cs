@@ -1,11 +1,7 @@
-using U3D.Threading;
-using U3D.Threading.Tasks;
 
 using UnityEngine;
-using FixMath.NET;
 using AmazonCommon;
 
-using CommonDefine;
 
 public class Define : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Security.Cryptography;
 using UnityEngine;
-using UnityEngine.UI;
 using xmLibrary;
 
 

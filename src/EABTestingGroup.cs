@@ -2,4 +2,7 @@ public enum EABTestingGroup
 {
     A,
     B,
+    First = A,
+    Second = B,
+    Variation_0 = A,
 }

@@ -8,4 +8,6 @@ public enum EBattleResource
     Diamond,
     Gold,
     MAX,
+    Coins = Gold,
+    Diamonds = Diamond,
 }

@@ -10,4 +10,6 @@ public enum EChaosGameplayGUIPics
     DefenseBtnInactive,
     TimeIndicator,
     BtnSurrender,
+    PanelLeft = ResourcesPanel,
+    PanelRight = TroopsPanel,
 }

@@ -5,6 +5,7 @@ using UnityEngine;
 /// from them on first SetupTextures and then reused.
 /// </summary>
 public class CommonElements : MonoBehaviour {
+    public enum ECurrencyPic { Diamonds, Gold }
 	public FastTexture m_texPanelBackground;
 	public FastTexture m_texTitleBackground;
 	public FastTexture m_texContextHelp;

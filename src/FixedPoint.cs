@@ -13,6 +13,7 @@ public struct FixedPoint
     public static readonly FixedPoint Epsilon = new FixedPoint(1, true);
     public static readonly FixedPoint MaxValue = new FixedPoint(0X7FFFFFFF, true);
     public static readonly FixedPoint MinValue = new FixedPoint(-0X7FFFFFFF - 1, true);
+    public static readonly FixedPoint Zero = new FixedPoint(0), One = new FixedPoint(1), Half = new FixedPoint(ONE / 2, true);
 
     public FixedPoint(int nInt)
     {

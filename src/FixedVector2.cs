@@ -54,6 +54,7 @@ public struct FixedVector2
 		get
 		{	return ( FixedVector2 )Vector2.zero;	}
 	}
+	public static FixedVector2 Zero { get { return zero; } }
 	
 	public FixedPoint this[int nIndex]
 	{

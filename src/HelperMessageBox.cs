@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using P31.ResourceLoader;
-using AnimationOrTween;
 
 public class HelperMessageBox {
     protected Stage m_stage;

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-using P31.ResourceLoader;
-using AnimationOrTween;
 
 public class InGameCurrencyBoxes {
     protected Game m_game;

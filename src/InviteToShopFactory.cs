@@ -1,4 +1,3 @@
-using FixMath.NET;
 
 public class InviteToShopFactory
 {

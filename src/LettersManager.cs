@@ -1,4 +1,3 @@
-using FixMath.NET;
 using System.Collections.Generic;
 using UnityEngine;
 

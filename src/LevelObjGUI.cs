@@ -1,4 +1,3 @@
-using FixMath.NET;
 
 /// <summary>
 /// Overlay above a level object with health, reload and production bars, a sell button, an

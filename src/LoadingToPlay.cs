@@ -17,6 +17,7 @@ public class LoadingToPlay
 		Play,
 		WaitForOpponent,	// For multiplayer, waiting for oppponent
 		FadeOut,
+		None = Idle,
 	}
 	
 	protected EState				m_eState;

@@ -38,6 +38,7 @@ public class MissionsPanelElements : MonoBehaviour
 
 public class SharedPanelsElements : MonoBehaviour
 {
+    public enum ECurrencyBarsPic { ShopButtonHighlight = 3, Tripple = 6, IconStar = 7 }
 	public AudioClip m_sndUnlock;
 	public AudioClip m_sndUpgrade;
 	public AudioClip m_sndGoldReward;
@@ -57,6 +58,7 @@ public class SharedPanelsElements : MonoBehaviour
 
 public class ShopElements : MonoBehaviour
 {
+    public enum EShopTexIndex { ButtonSeperator = 17 }
     /// <summary>
     /// AchievementsNavigation reads indices 10 to 15 of this array as navigation dots, and
     /// SetupTextures resizes index 9, so the array needs at least 16 entries.

@@ -1,4 +1,3 @@
-using FixMath.NET;
 
 /// <summary>
 /// Panel listing the current map's missions; subclasses must create the left and right buttons

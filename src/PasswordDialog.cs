@@ -1,4 +1,3 @@
-using SameGameLibrary;
 using UnityEngine;
 
 /// <summary>

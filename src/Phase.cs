@@ -154,14 +154,14 @@ public class Phase
 	}
 
 	/// <summary>
-	/// The +1 sets the count as if every wrap happened; from 0.25 with delta 0.5 it returns 1 and
-	/// leaves 0.75, but from 0.5 with delta 0.25 it returns 1 and leaves 1.25.
+	/// Wraps the phase into the 0 to 1 range and returns how many whole cycles passed; from 0.25
+	/// with delta 0.5 it returns 1 and leaves 0.75, from 0.5 with delta 0.25 it returns 0.
 	/// </summary>
 	public int GetDecrementCyclesCount( FixedPoint fDelta )
 	{
 		m_fValue -= fDelta * PRECISION_MULT;
 
-		int nCyclesCount = MathFixed.FloorToInt( m_fValue / PRECISION_MULT ) + 1;
+		int nCyclesCount = -MathFixed.FloorToInt( m_fValue / PRECISION_MULT );
 
 		m_fValue += nCyclesCount * PRECISION_MULT;
 
@@ -172,7 +172,7 @@ public class Phase
 	{
 		m_fValue -= fDeltaTime * PRECISION_MULT / fCycleDuration;
 
-		int nCyclesCount = MathFixed.FloorToInt( m_fValue / PRECISION_MULT ) + 1;
+		int nCyclesCount = -MathFixed.FloorToInt( m_fValue / PRECISION_MULT );
 
 		m_fValue += nCyclesCount * PRECISION_MULT;
 
@@ -180,12 +180,12 @@ public class Phase
 	}
 
 	/// <summary>
-	/// Divides before multiplying by the scaled value so that both scale factors cancel; at Value
+	/// Multiplies by the scaled value before dividing, so that no precision is lost; at Value
 	/// 0.5 it returns the midpoint.
 	/// </summary>
 	public FixedPoint BlendFromTo( FixedPoint fFrom, FixedPoint fTo )
 	{
-		return fFrom + ( fTo - fFrom ) / PRECISION_MULT * m_fValue;
+		return fFrom + ( fTo - fFrom ) * m_fValue / PRECISION_MULT;
 	}
 
 	public FixedVector2 BlendFromTo( FixedVector2 vFrom, FixedVector2 vTo )

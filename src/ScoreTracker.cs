@@ -1,4 +1,3 @@
-using UMGameAnalyticsLibForAndroid;
 
 public abstract class ScoreTracker
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
-using Engine.Source.Compatibility;
 
 public partial class SharedStateManager{
     protected enum EOperation{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FixMath.NET;
 
 //############################################################################
 public class TargetingManager

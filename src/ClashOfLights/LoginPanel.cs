@@ -1,6 +1,5 @@
 using System;
-using SharedGameClasses;
-using ClashOfLights.Global;
+using static Global;
 using UnityEngine;
 
 namespace ClashOfLights

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SharedGameClasses;
-using ClashOfLights.Global;
 
 namespace ClashOfLights
 {

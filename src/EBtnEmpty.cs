@@ -1,0 +1,5 @@
+public enum EBtnEmpty
+{
+    Green = 3,
+    Blue = 5,
+}

@@ -1,0 +1,8 @@
+public enum EChaosPowerup
+{
+    Unknown = -1,
+    Fear = 0,
+    Overwork,
+    PatchUp,
+    Spikes,
+}

@@ -1,0 +1,5 @@
+public enum EDeviceLocationRefreshError
+{
+    FailedToDetermineDeviceCoordinates,
+    FailedToResolveDeviceLocation,
+}

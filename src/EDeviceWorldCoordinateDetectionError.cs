@@ -1,0 +1,6 @@
+public enum EDeviceWorldCoordinateDetectionError
+{
+    LocationServiceDisabledByUser,
+    LocationServiceStoppedOrFailed,
+    DetectionTimedOut,
+}

@@ -1,0 +1,7 @@
+public enum EDifficulty
+{
+    Easy,
+    Hard,
+    Unfair,
+    Impossible,
+}

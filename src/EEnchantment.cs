@@ -1,0 +1,12 @@
+public enum EEnchantment
+{
+    Unknown = -1,
+    Armour = 0,
+    Repair,
+    Explosives,
+    DoubleEffort,
+    PatchUp,
+    Fear,
+    Overwork,
+    Spikes,
+}

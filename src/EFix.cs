@@ -1,0 +1,6 @@
+public enum EFix
+{
+    Order,
+    ChaosLeft,
+    ChaosRight,
+}

@@ -1,0 +1,9 @@
+public enum EGameLocale
+{
+    EN,
+    RU,
+    DE,
+    FR,
+    IT,
+    ES,
+}

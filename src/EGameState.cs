@@ -1,0 +1,9 @@
+public enum EGameState
+{
+    Playing,
+    Paused,
+    Frozen,
+    EndGame,
+    GoToRestart,
+    GoToCampaignMap,
+}

@@ -1,0 +1,7 @@
+public enum EGameType
+{
+    Campaign,
+    QuickGame,
+    SingleMultiplayer,
+    Multiplayer,
+}

@@ -1,0 +1,5 @@
+public enum ELastGame
+{
+    Victory,
+    Defeat,
+}

@@ -1,0 +1,8 @@
+public enum ELevelObjState
+{
+    Unknown = -1,
+    Building = 0,
+    Normal,
+    NoHealth,
+    Collapsing,
+}

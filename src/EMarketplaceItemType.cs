@@ -1,0 +1,8 @@
+public enum EMarketplaceItemType
+{
+    Unknown = -1,
+    Building = 0,
+    Warrior,
+    Enchantment,
+    Spell,
+}

@@ -1,0 +1,6 @@
+public enum EMarketplaceSelect
+{
+    Outside,
+    Panel,
+    Item,
+}

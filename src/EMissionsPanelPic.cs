@@ -1,0 +1,21 @@
+public enum EMissionsPanelPic
+{
+    StarEmpty = 1,
+    StarFilled,
+    RewardsBar,
+    BtnDifficulty,
+    BtnNext,
+    BtnPlay,
+    BtnSurrender,
+    BtnResume,
+    VictoryReplayButton,
+    VictoryDoneButton,
+    DefeatGiveUpButton,
+    DefeatRetryButton,
+    PurpleReplay,
+    BlueQuit,
+    GreenNext,
+    PurpleRetry,
+    PvPWinStar,
+    PvPLostStar,
+}

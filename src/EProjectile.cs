@@ -1,0 +1,8 @@
+public enum EProjectile
+{
+    GuardTowerArrow,
+    CannonTowerBall,
+    ScoutTowerSpear,
+    PoisonTowerDart,
+    Unknown,
+}

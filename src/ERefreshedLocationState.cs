@@ -1,0 +1,5 @@
+public enum ERefreshedLocationState
+{
+    SameAsBeforeRefresh,
+    DifferentThanBeforeRefresh,
+}

@@ -1,0 +1,6 @@
+public enum EShader
+{
+    Default,
+    AlphaShift,
+    TransparentColored,
+}

@@ -1,0 +1,6 @@
+public enum EShopOfferCurrency
+{
+    Gold,
+    Diamonds,
+    All,
+}

@@ -1,0 +1,12 @@
+public enum EStatType
+{
+    BuildingHealth,
+    ProductionQuantity,
+    ProductionSpeed,
+    Price,
+    TowersDamage,
+    FiringRange,
+    WarriorHealth,
+    WarriorsDamage,
+    WarriorSpeed,
+}

@@ -1,0 +1,9 @@
+public enum EStrategicOption
+{
+    ConstructBuilding,
+    UpgradeBuilding,
+    RecruitWarrior,
+    Build = ConstructBuilding,
+    Upgrade = UpgradeBuilding,
+    Recruit = RecruitWarrior,
+}

@@ -1,0 +1,4 @@
+public enum ETexBtnEmptyIndex
+{
+    LongE = 4,
+}

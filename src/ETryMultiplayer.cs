@@ -1,0 +1,6 @@
+public enum ETryMultiplayer
+{
+    Normal,
+    ETryMultiplayer,
+    Friends,
+}

@@ -1,0 +1,10 @@
+public enum ETutorialNarrator
+{
+    OrderRecklessCommander,
+    OrderExperiencedCommander,
+    OrderSoldier,
+    ChaosGoblin,
+    ChaosCommander,
+    OrderGirlScared,
+    OrderGirlNormal,
+}

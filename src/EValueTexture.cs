@@ -1,0 +1,5 @@
+public enum EValueTexture
+{
+    Diamonds,
+    Gardeners,
+}

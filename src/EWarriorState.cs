@@ -1,0 +1,9 @@
+public enum EWarriorState
+{
+    Home,
+    Moving,
+    Attacking,
+    Dying,
+    Dead,
+    Prisoner,
+}

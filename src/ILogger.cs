@@ -1,0 +1,6 @@
+public interface ILogger
+{
+    void Log(object message);
+    void LogError(object message);
+    void LogWarning(object message);
+}

@@ -1,0 +1,4 @@
+public static class RegionLanguage
+{
+    public const EGameLocale ENGLISH = EGameLocale.EN;
+}
