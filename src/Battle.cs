@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using ClashOfLights;
 
 public class Battle : Stage
 {
@@ -4396,6 +4397,7 @@ public class Battle : Stage
 
 			// Init the new nextuniqueID seed in the models.
 			Model.NextUniqueID = 1;
+			Global.NetRandom.Reset();
 
 			// Inits the buildings and warriors.
 			InitAllLevelObjs();

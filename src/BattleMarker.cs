@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using ClashOfLights;
 
 /// <summary>
 /// Builds the sprites and button for one campaign map marker; the look depends on side, boss

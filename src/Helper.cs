@@ -121,7 +121,7 @@ public class Helper
     /// Opens the popup only if it is hidden, so a second call while it is visible keeps the old
     /// text and position. Update(0) runs in both cases so the box redraws right away.
     /// </summary>
-    public void Show(HelperStrings helperStr, FixedVector2 vHelpPos, Boolean bCanBeOverGui)
+    public void Show(HelperStrings helperStr, FixedVector2 vHelpPos, Boolean bCanBeOverGui = false)
     {
         if (!m_bVisible)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ClashOfLights;
 
 /// <summary>
 /// Shows one star, one highlight and one description per objective, StarCount of each, kept

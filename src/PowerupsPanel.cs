@@ -235,6 +235,7 @@ public class Powerup
 
     public int CostDiamonds
     {
+        get { return m_nCostDiamonds; }
         set { m_nCostDiamonds = value; }
     }
 

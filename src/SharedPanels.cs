@@ -353,7 +353,7 @@ public class SharedPanels
         m_shopPanelCenter.OutOfGoldEvent += OnOutOfGoldEvent;
         m_shopPanelCenter.OutOfDiamondsEvent += OnOutOfDiamondsEvent;
 
-        m_shopPanelLeft = new Shop(m_stage, commonElements, m_sharedPanelsElements, m_nDepth, m_shopElements);
+        m_shopPanelLeft = new Shop(m_stage, commonElements, m_sharedPanelsElements, m_nDepth, m_shopElements, m_sndMenuClick);
         // The side shops are placed one background width plus a 30-unit gap (scaled by Stage.FixX)
         // away from the centre shop. With a 400-wide panel and FixX of 1, the left shop sits at x
         // = -430 and the right at +430, relative to the centre.
@@ -365,7 +365,7 @@ public class SharedPanels
         // before the centre panel is shown.
         m_shopPanelCenter.ShopInput.LeftShop = m_shopPanelLeft;
 
-        m_shopPanelRight = new Shop(m_stage, commonElements, m_sharedPanelsElements, m_nDepth, m_shopElements);
+        m_shopPanelRight = new Shop(m_stage, commonElements, m_sharedPanelsElements, m_nDepth, m_shopElements, m_sndMenuClick);
         m_shopPanelRight.LockToMasterPanel(m_shopPanelCenter, new FixedVector2(m_shopPanelCenter.SpritePanelBackground.Width + (30 * Stage.FixX), 0));
         m_shopPanelRight.SelectedItem = m_shopPanelRight.ShopInput.GetItemFromIndex(nIndex + 1);
         m_shopPanelCenter.ShopInput.RightShop = m_shopPanelRight;

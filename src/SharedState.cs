@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using ClashOfLights;
 
 /// <summary>
 /// Player state shared across scenes; the Order and Chaos fields keep a separate copy for each

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
+using ClashOfLights;
 
 public partial class SharedStateManager{
     protected enum EOperation{

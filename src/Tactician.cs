@@ -257,7 +257,7 @@ public class Tactician
 		}
 		if ( m_eOurSide == ESide.Order )
 		{
-			List< LevelObjModel > allBuildings = m_battle.Game.World.LevelObjs.List( ELevelObj.SlavesCage );
+			LinkedList< LevelObjModel > allBuildings = m_battle.Game.World.LevelObjs.List( ELevelObj.SlavesCage );
 			foreach ( LevelObjModel building in allBuildings )
 			{
 				foreach ( WarriorInBuilding warrior in building.Soul.AllWarriorsWaiting.List )

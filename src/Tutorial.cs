@@ -1059,7 +1059,7 @@ public class Tutorial
                         // different, still empty place each time, because built places no longer
                         // match.
                         pTempModel = GetNearestBuildingPlace();
-                        pTempModel.CanBeHighlighted = true;
+                        ((LevelObjModel)pTempModel).CanBeHighlighted = true;
                         m_vLookPos = pTempModel.Position;
 
                         fCameraMoveTime = m_battle.CameraSoul.MoveRequiredToLookAt(m_vLookPos).Magnitude() / 14;
@@ -1123,7 +1123,7 @@ public class Tutorial
                         m_stylus.Enabled = false;
 
                         pTempModel = GetNearestBuildingPlace(); 
-                        pTempModel.CanBeHighlighted = true;
+                        ((LevelObjModel)pTempModel).CanBeHighlighted = true;
                         m_vLookPos = pTempModel.Position;
 
                         fCameraMoveTime = m_battle.CameraSoul.MoveRequiredToLookAt(m_vLookPos).Magnitude() / 14;
