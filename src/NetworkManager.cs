@@ -31,6 +31,7 @@ public class NetworkManager
 	protected FixedPoint m_fTimeSinceLastLocalFrame = 0;
 
 	protected List<string> m_listPendingCommands = new List<string>();
+	protected List<string> m_listFramesToSend = new List<string>();	// Closed local frames with commands, not sent yet.
 	protected Dictionary<int, List<string>> m_localFrameCommands = new Dictionary<int, List<string>>();
 	protected Dictionary<int, List<string>> m_remoteFrameCommands = new Dictionary<int, List<string>>();
 
@@ -106,6 +107,9 @@ public class NetworkManager
 		if ( m_listPendingCommands.Count > 0 )
 		{
 			m_localFrameCommands.Add( m_nLocalFramesCount, m_listPendingCommands );
+			// Kept apart for sending, since the frame may run here before it goes out.
+			m_listFramesToSend.Add( m_nLocalFramesCount.ToString( CultureInfo.InvariantCulture ) + FrameNumberSeparator
+				+ string.Join( CommandSeparator.ToString(), m_listPendingCommands.ToArray() ) );
 			m_listPendingCommands = new List<string>();
 		}
 		m_nLocalFramesCount++;
@@ -147,15 +151,11 @@ public class NetworkManager
 
 		StringBuilder sb = new StringBuilder();
 		sb.Append( m_nLocalFramesCount.ToString( CultureInfo.InvariantCulture ) );
-		for ( int nFrame = m_nSentFramesCount; nFrame < m_nLocalFramesCount; nFrame++ )
+		foreach ( string strFrame in m_listFramesToSend )
 		{
-			List<string> listCommands;
-			if ( m_localFrameCommands.TryGetValue( nFrame, out listCommands ) )
-			{
-				sb.Append( FrameSeparator ).Append( nFrame.ToString( CultureInfo.InvariantCulture ) ).Append( FrameNumberSeparator );
-				sb.Append( string.Join( CommandSeparator.ToString(), listCommands.ToArray() ) );
-			}
+			sb.Append( FrameSeparator ).Append( strFrame );
 		}
+		m_listFramesToSend.Clear();
 		m_nSentFramesCount = m_nLocalFramesCount;
 		return sb.ToString();
 	}

@@ -11,8 +11,8 @@ using System.Text;
 /// "Pair|Side|Auto" or "Pair|Side|Private|password" asks to be paired and is answered "Waiting",
 /// then "Paired|seed" once a client of the other side asks for the same kind of match (both get
 /// the same seed); "Ping" is answered "Pong"; "Bye" leaves, is answered "Bye", and the partner
-/// gets "OpponentLeft"; any other line goes to the partner as it is. A client silent for
-/// ClientTimeoutSeconds leaves too.
+/// gets "OpponentLeft"; any other line goes to the partner as it is. A client silent for longer
+/// than Consts.ActionServer.MaxTimeBetweenPings leaves too.
 /// </summary>
 public static class Program
 {
@@ -29,8 +29,6 @@ public static class Program
 		public string m_strMatchKind;		// null while not asking to be paired.
 		public Client m_partner;
 	}
-
-	public const double ClientTimeoutSeconds = 10;
 
 	private static UdpClient ms_udp;
 	private static Dictionary<string, Client> ms_allClients = new Dictionary<string, Client>();
@@ -229,7 +227,7 @@ public static class Program
 		List<Client> listSilentClients = new List<Client>();
 		foreach ( Client client in ms_allClients.Values )
 		{
-			if ( ( DateTime.UtcNow - client.m_timeLastHeard ).TotalSeconds > ClientTimeoutSeconds )
+			if ( ( DateTime.UtcNow - client.m_timeLastHeard ).TotalSeconds > Global.Consts.ActionServer.MaxTimeBetweenPings )
 			{
 				listSilentClients.Add( client );
 				continue;

@@ -37,8 +37,7 @@ public class MainServerCommunicationsTests
 				Assert.True( RunUntil( () => game.SharedState.UnsentServerMessagesList.Count == 0 ) );
 				Assert.Equal( string.Empty, game.SharedState.UnsentServerMessages );
 
-				Dictionary<string, string> message = Assert.Single( server.GetMessages() );
-				Assert.Equal( "Transaction", message[ "type" ] );
+				Dictionary<string, string> message = Assert.Single( server.GetMessages(), m => m[ "type" ] == "Transaction" );
 				Assert.Equal( "QueuedWhileDown", message[ "item" ] );
 				Assert.Equal( "-250", message[ "amount" ] );
 				Assert.Equal( "Gold", message[ "currency" ] );

@@ -148,18 +148,19 @@ public class MultiplayerTests
 			if (nStep == 90) order.AddSellBuildingCommand(vPosition);
 			if (nStep == 90) chaos.AddTargetBuildingCommand(true, 42);
 
-			// Their clocks run at different paces, and their frames arrive late.
+			// Their clocks run at different paces; a peer may run its own frames before they go
+			// out (as Battle does before the ActionServer sends them), and they arrive late.
 			order.Update(fFrame * 0.7f);
 			chaos.Update(fFrame * 1.3f);
+			while (order.CanPlay()) order.ExecuteCommands();
+			while (chaos.CanPlay()) chaos.ExecuteCommands();
+
 			string strFrames = order.TakeFramesToSend();
 			if (strFrames != null) toChaos.Enqueue(strFrames);
 			strFrames = chaos.TakeFramesToSend();
 			if (strFrames != null) toOrder.Enqueue(strFrames);
 			if (nStep % 3 == 0) while (toChaos.Count > 0) chaos.ReceivedOpponentFrames(toChaos.Dequeue());
 			if (nStep % 7 == 0) while (toOrder.Count > 0) order.ReceivedOpponentFrames(toOrder.Dequeue());
-
-			while (order.CanPlay()) order.ExecuteCommands();
-			while (chaos.CanPlay()) chaos.ExecuteCommands();
 		}
 
 		// The rest of the movie.

@@ -9,7 +9,7 @@ using Xunit;
 /// </summary>
 public class SaveGameTests
 {
-	private static readonly string ms_strDataFolder = CreateDataFolder();
+	private static readonly string ms_strDataFolder = CreateDataFolder("SaveGameTests");
 
 	public SaveGameTests()
 	{
@@ -81,7 +81,7 @@ public class SaveGameTests
 	/// What the first Game of a run does (Game.FindOrCreateSharedState): it takes the scene's
 	/// NewSharedState and loads the save into it through a SharedStateManager of its own.
 	/// </summary>
-	private static SharedStateManager StartGame(out SharedState state)
+	internal static SharedStateManager StartGame(out SharedState state)
 	{
 		Game game = new GameObject("Game").AddComponent<Game>();
 		// Game's own Start (the whole scene's set-up) stays out.
@@ -93,9 +93,12 @@ public class SaveGameTests
 		return manager;
 	}
 
-	private static string CreateDataFolder()
+	/// <summary>
+	/// A new folder for PlayerPrefs, with a copy of the Resources that are built beside the tests.
+	/// </summary>
+	internal static string CreateDataFolder(string strName)
 	{
-		string strFolder = Path.Combine(Path.GetTempPath(), "SaveGameTests-" + Guid.NewGuid().ToString("N"));
+		string strFolder = Path.Combine(Path.GetTempPath(), strName + "-" + Guid.NewGuid().ToString("N"));
 		string strResources = Path.Combine(AppContext.BaseDirectory, "Resources");
 		foreach (string strFile in Directory.GetFiles(strResources, "*", SearchOption.AllDirectories))
 		{
