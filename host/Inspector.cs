@@ -88,7 +88,7 @@ namespace GameHost
 		{
 			foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
-				if (field.IsInitOnly || field.IsNotSerialized || !ReferenceEquals(field.GetValue(component), null))
+				if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || !ReferenceEquals(field.GetValue(component), null))
 				{
 					continue;
 				}

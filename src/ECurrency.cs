@@ -3,6 +3,6 @@ public enum ECurrency
     UnKnow = -1,
     Gold = 0,
     Diamonds,
-    Coins,
-    FirstPay,
+    FirstPay = 3,
+    Coins = Gold,
 }

@@ -1,7 +1,7 @@
 public enum ESide
 {
-    Unknown = -1,
-    Order = 0,
+    Unknown,
+    Order,
     Chaos,
     Neutral,
     Empty,

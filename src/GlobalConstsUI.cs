@@ -33,7 +33,7 @@ public static partial class Global
 
 				public static class HoldDownToSelectTime
 				{
-					public static readonly FixedPoint Default = 0.5f;
+					public static readonly FixedPoint Default = 0.05f;
 				}
 
 				public static class InitializationAnimTime

@@ -271,9 +271,8 @@ public class RelatedButtons
 				if(m_btnLastClick == null || m_btnLastClick == btnFound)
 				{
 					m_btnLastClick= btnFound;
-					// Normal and Appearing buttons are excluded here; they start moving only via
-					// the state machine after another press path.
-					if(btnFound.TransitionState != Button.ETransitionState.Normal
+					// Buttons that are not shown yet or still appearing can't be pressed.
+					if(btnFound.TransitionState != Button.ETransitionState.Initial
 					&& btnFound.TransitionState != Button.ETransitionState.Appearing)
 					{
 						btnDown= btnFound;

@@ -87,6 +87,8 @@ public class SaveGameTests
 		// Game's own Start (the whole scene's set-up) stays out.
 		game.enabled = false;
 		game.SharedState = new GameObject("NewSharedState").AddComponent<SharedState>();
+		// A new player starts on the side that the scene sets.
+		game.SharedState.Side = ESide.Order;
 		SharedStateManager manager = new SharedStateManager(game);
 		manager.LoadSharedState();
 		state = game.SharedState;
