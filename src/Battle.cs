@@ -3287,7 +3287,7 @@ public class Battle : Stage
 					mainBuilding = Game.World.LevelObjs.List( ELevelObj.Castle ).First.Value;
 				}
 				if ( Game.SharedState.Side == ESide.Chaos ) {
-					mainBuilding = Game.World.LevelObjs.List( ELevelObj.MainCamp ).First.Value;
+					mainBuilding = Game.World.LevelObjs.FindFirstLevelObj( ELevelObj.MainCamp );
 				}
 
 				if ( mainBuilding != null ) {

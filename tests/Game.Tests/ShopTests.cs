@@ -1,91 +1,92 @@
-using UnityEngine;
+using System;
 using Xunit;
 
 /// <summary>
-/// An upgrade bought with gold in the shop. The gold button runs Shop.BuyWithGoldAction, which
-/// needs the whole campaign map scene (a started Game with its sound player and server link, the
-/// stage, fonts and art of the panel), so these tests take the steps of its upgrade branch with
-/// the objects that it uses: the player's SharedState as loaded at the start, its ItemDataManager
-/// and the item's ItemUpgrade price table.
+/// The Upgrades shop on the campaign map, used as a player does: a tap on a stat row chooses the
+/// stat, the gold button buys its next level. A new player gets there through the first start
+/// (StartTests): the tutorial skipped, then the map's guide, which opens the shop, has the
+/// Mercenary's first stat bought and ends with the shop open on the Cottage.
 /// </summary>
-public class ShopTests
+public class ShopTests : IDisposable
 {
 	private static readonly string ms_strDataFolder = SaveGameTests.CreateDataFolder("ShopTests");
 
 	public ShopTests()
 	{
-		EngineHost.Reset();
-		EngineHost.DataFolder = ms_strDataFolder;
+		StartTests.NewInstall(ms_strDataFolder);
+	}
+
+	// Nothing of the game runs on into the next test.
+	public void Dispose()
+	{
+		StartTests.NewProcess();
 	}
 
 	[Fact]
-	public void AnUpgradeCostsThePriceOfItsLevelAndStrengthensTheItemInBattle()
+	public void AnUpgradeBoughtWithGoldCostsItsPriceAndRaisesTheStatLevel()
 	{
-		SharedState state = LoadNewOrderPlayer();
-		UpgradableItemData mercenary = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Warrior_Mercenary);
-		UpgradableItemData.Stat health = mercenary.GetStat(EStatType.WarriorHealth);
+		Shop shop = OpenShopAsANewPlayer();
+		SharedState state = StartTests.GetGame().SharedState;
+		Assert.Equal(EMarketplaceItem.Building_Cottage, shop.SelectedItem);
+		UpgradableItemData cottage = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Building_Cottage);
+		UpgradableItemData.Stat food = cottage.GetStat(EStatType.ProductionQuantity);
 		int nGold = state.PlayerGold.Get();
-		FixedPoint fHealth = state.ItemManager.GetWarriorHealth(EWarrior.Mercenary, 0);
-		int nFirstPrice = mercenary.Upgrades.GetStatPriceGold(EStatType.WarriorHealth, 0);
+		int nPrice = cottage.Upgrades.GetStatPriceGold(EStatType.ProductionQuantity, 0);
+		FixedPoint fFood = state.ItemManager.GetBuildingProductionQuantity(ELevelObj.Cottage);
 
-		Assert.True(BuyWithGold(state, mercenary, health));
-		Assert.Equal(nGold - nFirstPrice, state.PlayerGold.Get());
-		Assert.Equal(1, health.Level);
-		Assert.Equal(1, mercenary.GetTotalUpgradesCount());
-		Assert.True(state.ItemManager.GetWarriorHealth(EWarrior.Mercenary, 0) > fHealth);
+		StartTests.ChooseStat(1);
+		Assert.Same(food, cottage.GetStat(shop.SelectedStatNum));
+		StartTests.BuyWithGold();
 
-		// The next level is priced from the next entry of the table, and costs more.
-		int nSecondPrice = mercenary.Upgrades.GetStatPriceGold(EStatType.WarriorHealth, 1);
-		Assert.True(nSecondPrice > nFirstPrice);
-		Assert.True(BuyWithGold(state, mercenary, health));
-		Assert.Equal(nGold - nFirstPrice - nSecondPrice, state.PlayerGold.Get());
-		Assert.Equal(2, health.Level);
+		Assert.Equal(nGold - nPrice, state.PlayerGold.Get());
+		Assert.Equal(1, food.Level);
+		Assert.True(state.ItemManager.GetBuildingProductionQuantity(ELevelObj.Cottage) > fFood);
+		Assert.Equal(0, cottage.GetStat(EStatType.ProductionSpeed).Level);
+		Assert.True(shop.Visible);
 	}
 
 	[Fact]
 	public void WithoutEnoughGoldNothingIsBought()
 	{
-		SharedState state = LoadNewOrderPlayer();
-		UpgradableItemData mercenary = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Warrior_Mercenary);
-		UpgradableItemData.Stat damage = mercenary.GetStat(EStatType.WarriorsDamage);
-		int nPrice = mercenary.Upgrades.GetStatPriceGold(EStatType.WarriorsDamage, 0);
-		state.PlayerGold.Set(nPrice - 1);
-		FixedPoint fDamage = state.ItemManager.GetWarriorDamageMax(EWarrior.Mercenary);
+		Shop shop = OpenShopAsANewPlayer();
+		SharedState state = StartTests.GetGame().SharedState;
+		UpgradableItemData cottage = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Building_Cottage);
 
-		Assert.False(BuyWithGold(state, mercenary, damage));
-		Assert.Equal(nPrice - 1, state.PlayerGold.Get());
-		Assert.Equal(0, damage.Level);
-		Assert.Equal(0, mercenary.GetTotalUpgradesCount());
-		Assert.Equal(fDamage, state.ItemManager.GetWarriorDamageMax(EWarrior.Mercenary));
-	}
-
-	/// <summary>
-	/// A new player on the campaign map of Order: the state loaded at the start, and the side whose
-	/// items count as the player's (CampaignMap sets it when it opens).
-	/// </summary>
-	private static SharedState LoadNewOrderPlayer()
-	{
-		SharedState state;
-		SaveGameTests.StartGame(out state);
-		ItemDataManager.ms_ePlayersSide = state.Side;
-		Assert.Equal(ESide.Order, state.Side);
-		return state;
-	}
-
-	/// <summary>
-	/// The upgrade branch of Shop.BuyWithGoldAction for an unlocked item: the price of the stat's
-	/// current level, bought only if the gold covers it, then the level raised and the gold paid
-	/// (Shop.PayGold).
-	/// </summary>
-	private static bool BuyWithGold(SharedState state, UpgradableItemData item, UpgradableItemData.Stat stat)
-	{
-		int nItemPrice = item.Upgrades.GetStatPriceGold(stat.Type, stat.Level);
-		if (state.PlayerGold.Get() >= nItemPrice)
+		// The gold goes on the Cottage's first levels, one stat after the other.
+		for (int nRow = 0; nRow < 4; nRow++)
 		{
-			stat.Level++;
-			state.PlayerGold.Dec(nItemPrice);
-			return true;
+			StartTests.ChooseStat(nRow);
+			StartTests.BuyWithGold();
+			Assert.Equal(1, cottage.GetStat(nRow).Level);
 		}
-		return false;
+		// A swipe to the right goes back to the guide's Mercenary, whose Speed costs more than is left.
+		StartTests.Swipe(300, 220, 400, 220);
+		StartTests.RunFrames(30);
+		Assert.Equal(EMarketplaceItem.Warrior_Mercenary, shop.SelectedItem);
+		UpgradableItemData mercenary = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Warrior_Mercenary);
+		UpgradableItemData.Stat speed = mercenary.GetStat(EStatType.WarriorSpeed);
+		StartTests.ChooseStat(2);
+		Assert.Same(speed, mercenary.GetStat(shop.SelectedStatNum));
+		int nGold = state.PlayerGold.Get();
+		Assert.True(mercenary.Upgrades.GetStatPriceGold(EStatType.WarriorSpeed, 0) > nGold);
+
+		StartTests.BuyWithGold();
+
+		Assert.Equal(nGold, state.PlayerGold.Get());
+		Assert.Equal(0, speed.Level);
+		// The shop makes way for the message that the gold is short.
+		Assert.False(shop.Visible);
+	}
+
+	/// <summary>
+	/// A new player's first start up to the campaign map, where the guide opens the shop.
+	/// </summary>
+	private static Shop OpenShopAsANewPlayer()
+	{
+		StartTests.StartNewPlayer();
+		StartTests.FollowUpgradeGuide();
+		Shop shop = StartTests.GetShop();
+		Assert.True(shop.Visible);
+		return shop;
 	}
 }

@@ -1,0 +1,386 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The jobs as a player reaches them: the scenes built by the start program (host/), frames run
+/// by the engine stand-in and taps at pixels of the 800x480 screen, as host/Program.cs feeds them.
+/// </summary>
+public class StartTests : IDisposable
+{
+	private static readonly string ms_strDataFolder = SaveGameTests.CreateDataFolder("StartTests");
+
+	// The scenes loaded since the start, and the stages that their Games ran, in order.
+	private static readonly List<string> ms_listScenes = new List<string>();
+	private static readonly List<string> ms_listStages = new List<string>();
+	private static Stage ms_lastStage;
+
+	// The statics that keep the state of a run, and their values before any test ran (NoteFirstValues).
+	private static Dictionary<FieldInfo, object> ms_dictFirstValues;
+
+	// The Upgrades shop on the screen, from the top left: the rows of the item's four stats and the gold button.
+	private const float ShopStatRowX = 400;
+	private static readonly float[] ms_afShopStatRowY = { 186, 239, 292, 344 };
+	private const float ShopGoldButtonX = 677;
+	private const float ShopGoldButtonY = 405;
+
+	public StartTests()
+	{
+		NewInstall(ms_strDataFolder);
+	}
+
+	// Nothing of the game runs on into the next test.
+	public void Dispose()
+	{
+		NewProcess();
+	}
+
+	[Fact]
+	public void AFirstStartShowsTheTutorialAndSkippingItOpensTheCampaignMap()
+	{
+		StartGame();
+
+		Assert.True(RunUntil(() => GetStage() is Battle, 600));
+		Assert.Equal(new[] { "Logo", "Intro", "TutorialOrderMap" }, ms_listScenes);
+		// The Intro's video, OS logo and splash, then the tutorial scene's own splash before the battle.
+		Assert.Equal(new[] { "IntroVideo", "OSLogo", "SplashScreen", "SplashScreen", "TutorialOrder" }, ms_listStages);
+		Assert.Equal("TutorialOrderMap", Application.loadedLevelName);
+		Battle tutorial = (Battle)GetStage();
+		Assert.Equal("TutorialOrder", tutorial.name);
+		Assert.NotNull(tutorial.Tutorial);
+		Assert.False(GetGame().SharedState.CompletedTutorial);
+
+		SkipTutorial();
+
+		Assert.Equal("CampaignMapOrder", Application.loadedLevelName);
+		Assert.Equal("CampaignMapOrder", GetStage().name);
+		Assert.True(GetGame().SharedState.CompletedTutorial);
+		Assert.Equal(ESide.Order, GetGame().SharedState.Side);
+	}
+
+	[Fact]
+	public void ALaterStartOpensTheCampaignMapOfTheSavedSide()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		SwitchSide();
+		Assert.Equal("CampaignMapChaos", Application.loadedLevelName);
+		EngineHost.Quit();
+
+		NewProcess();
+		StartGame();
+
+		WaitForCampaignMap();
+		Assert.Equal(new[] { "Logo", "Intro", "CampaignMapChaos" }, ms_listScenes);
+		Assert.Equal(new[] { "IntroVideo", "OSLogo", "SplashScreen", "SplashScreen", "CampaignMapChaos" }, ms_listStages);
+		Assert.Equal("CampaignMapChaos", GetStage().name);
+		Assert.Equal(ESide.Chaos, GetGame().SharedState.Side);
+		Assert.True(GetGame().SharedState.CompletedTutorial);
+	}
+
+	[Fact]
+	public void ACampaignBattleRunsToItsEndScreen()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		SwitchSide();
+
+		// The first Chaos battle marker, Fight on its missions panel, a Normal start.
+		Tap(546, 240);
+		RunFrames(60);
+		Tap(495, 429);
+		RunFrames(60);
+		Tap(190, 435);
+		Assert.True(RunUntil(() => GetStage() is Battle, 300));
+		Assert.Equal("StoryChaosMap0", Application.loadedLevelName);
+		Battle battle = (Battle)GetStage();
+		Assert.Equal("GameplayChaos", battle.name);
+
+		// The back key: Play on the loading screen, once its button has come in.
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+
+		// Nobody gives orders on the player's side: the battle ends when a main building falls.
+		// What the game logs meanwhile is kept, to see that nothing failed.
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			Assert.True(RunUntil(() => GetStage() is EndGame, 6000));
+		}
+		finally
+		{
+			Console.SetOut(console);
+			Console.Write(log.ToString());
+		}
+		Assert.DoesNotContain("Exception:", log.ToString());
+		Assert.Equal("EndGameChaos", Application.loadedLevelName);
+		ELastGame eResult = GetGame().SharedState.LastGame;
+		Assert.Equal("EndGameChaos" + eResult, GetStage().name);
+	}
+
+	/// <summary>
+	/// A fresh install: the data folder without a save, and a new run of the program.
+	/// </summary>
+	internal static void NewInstall(string strDataFolder)
+	{
+		EngineHost.DataFolder = strDataFolder;
+		File.Delete(Path.Combine(strDataFolder, "PlayerPrefs.txt"));
+		NewProcess();
+	}
+
+	/// <summary>
+	/// What a new run of the program starts with: the engine without objects, and the statics in
+	/// which the game keeps the state of a run (the Game's, the campaign map's guide for new
+	/// players, the server client's gifts, clock and address) as they were before any test ran.
+	/// The tests run many starts in one process.
+	/// </summary>
+	internal static void NewProcess()
+	{
+		EngineHost.Reset();
+		foreach (KeyValuePair<FieldInfo, object> firstValue in ms_dictFirstValues)
+		{
+			firstValue.Key.SetValue(null, firstValue.Value);
+		}
+	}
+
+	/// <summary>
+	/// Notes the first values of the statics that NewProcess sets back, when the tests' assembly
+	/// loads, before any test runs.
+	/// </summary>
+	[ModuleInitializer]
+	internal static void NoteFirstValues()
+	{
+		ms_dictFirstValues = new Dictionary<FieldInfo, object>();
+		foreach (Type type in new[] { typeof(Game), typeof(CampaignMap), typeof(MainServerCommunications) })
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly)
+				{
+					ms_dictFirstValues[field] = field.GetValue(null);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// What host/Program.cs does at a start: registers the scenes and loads scene 0.
+	/// </summary>
+	internal static void StartGame()
+	{
+		ms_listScenes.Clear();
+		ms_listStages.Clear();
+		ms_lastStage = null;
+		GameHost.Scenes.RegisterAll();
+		EngineHost.SetScreenSize(GameHost.Program.ScreenWidth, GameHost.Program.ScreenHeight);
+		EngineHost.Start();
+		NoteScene();
+	}
+
+	/// <summary>
+	/// A first start up to the campaign map of Order: the tutorial battle, skipped.
+	/// </summary>
+	internal static void StartNewPlayer()
+	{
+		StartGame();
+		Assert.True(RunUntil(() => GetStage() is Battle, 600));
+		SkipTutorial();
+	}
+
+	/// <summary>
+	/// The back key plays on the tutorial's loading screen, the back key again opens the skip
+	/// dialog, and its Skip button leads to the campaign map.
+	/// </summary>
+	internal static void SkipTutorial()
+	{
+		// The Play button comes in after a while.
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+		RunFrames(60);
+		Tap(305, 310);
+		WaitForCampaignMap();
+	}
+
+	/// <summary>
+	/// The guide that a new player meets on the campaign map of Order: it opens the Upgrades shop
+	/// (on the Mercenary), has the first stat chosen and bought with gold, then the shop swiped
+	/// on to the next item; until then it keeps the map's other buttons locked.
+	/// </summary>
+	internal static void FollowUpgradeGuide()
+	{
+		// The guide starts a second after the map opens.
+		Assert.True(PlayerPrefs.HasKey("OpenPromptPanel"));
+		Assert.Equal(0, PlayerPrefs.GetInt("OpenPromptPanel"));
+		OpenShop();
+		Assert.Equal(EMarketplaceItem.Warrior_Mercenary, GetShop().SelectedItem);
+		ChooseStat(0);
+		BuyWithGold();
+		Swipe(400, 220, 300, 220);
+		RunFrames(30);
+		Assert.Equal(1, PlayerPrefs.GetInt("OpenPromptPanel"));
+	}
+
+	/// <summary>
+	/// The Upgrades button on the currency bar at the top left.
+	/// </summary>
+	internal static void OpenShop()
+	{
+		Tap(58, 53);
+		RunFrames(60);
+		Assert.True(GetShop().Visible);
+	}
+
+	/// <summary>
+	/// The shop in the middle of the three that the campaign map shows side by side.
+	/// </summary>
+	internal static Shop GetShop()
+	{
+		return ((CampaignMap)GetStage()).SharedPanels.ShopPanelCenter;
+	}
+
+	/// <summary>
+	/// A tap on the row of the shown item's stat.
+	/// </summary>
+	internal static void ChooseStat(int nRow)
+	{
+		Tap(ShopStatRowX, ms_afShopStatRowY[nRow]);
+		RunFrames(30);
+		Assert.Equal(nRow, GetShop().SelectedStatNum);
+	}
+
+	/// <summary>
+	/// A tap on the shop's gold button.
+	/// </summary>
+	internal static void BuyWithGold()
+	{
+		Tap(ShopGoldButtonX, ShopGoldButtonY);
+		RunFrames(30);
+	}
+
+	/// <summary>
+	/// The shop's close button at its top right.
+	/// </summary>
+	internal static void CloseShop()
+	{
+		Tap(692, 115);
+		RunFrames(30);
+		Assert.False(GetShop().Visible);
+	}
+
+	/// <summary>
+	/// The change-side button at the bottom left of the campaign map, which loads the other side's map.
+	/// </summary>
+	internal static void SwitchSide()
+	{
+		string strScene = Application.loadedLevelName;
+		Tap(75, 415);
+		Assert.True(RunUntil(() => Application.loadedLevelName != strScene, 600));
+		WaitForCampaignMap();
+	}
+
+	/// <summary>
+	/// Runs until the campaign map opens and its splash has faded out.
+	/// </summary>
+	internal static void WaitForCampaignMap()
+	{
+		Assert.True(RunUntil(() => GetStage() is CampaignMap, 600));
+		RunFrames(60);
+	}
+
+	internal static Game GetGame()
+	{
+		GameObject gameObject = GameObject.Find("Game");
+		return gameObject == null ? null : gameObject.GetComponent<Game>();
+	}
+
+	/// <summary>
+	/// The stage that the scene's Game runs, or null before it runs one.
+	/// </summary>
+	internal static Stage GetStage()
+	{
+		Game game = GetGame();
+		return game == null || game.StageManager == null ? null : game.StageManager.StageCurrent;
+	}
+
+	internal static void RunFrames(int nCount)
+	{
+		for (int i = 0; i < nCount; i++)
+		{
+			EngineHost.RunFrame();
+			NoteScene();
+		}
+	}
+
+	/// <summary>
+	/// Runs frames until the condition holds, at most nMaxFrames; says whether it came to hold.
+	/// </summary>
+	internal static bool RunUntil(Func<bool> isDone, int nMaxFrames)
+	{
+		for (int i = 0; i < nMaxFrames && !isDone(); i++)
+		{
+			RunFrames(1);
+		}
+		return isDone();
+	}
+
+	/// <summary>
+	/// A tap at X, Y counted from the top left corner, held for a finger's tap, as host/Program.cs does.
+	/// </summary>
+	internal static void Tap(float fX, float fY)
+	{
+		float fEngineY = GameHost.Program.ScreenHeight - fY;
+		EngineHost.Press(fX, fEngineY);
+		RunFrames(GameHost.Program.TapFrames);
+		EngineHost.Release(fX, fEngineY);
+		RunFrames(1);
+	}
+
+	/// <summary>
+	/// A press at the first point, a move in two steps to the second, a release there.
+	/// </summary>
+	internal static void Swipe(float fFromX, float fFromY, float fToX, float fToY)
+	{
+		EngineHost.Press(fFromX, GameHost.Program.ScreenHeight - fFromY);
+		RunFrames(1);
+		EngineHost.Move((fFromX + fToX) / 2, GameHost.Program.ScreenHeight - (fFromY + fToY) / 2);
+		RunFrames(1);
+		EngineHost.Move(fToX, GameHost.Program.ScreenHeight - fToY);
+		RunFrames(1);
+		EngineHost.Release(fToX, GameHost.Program.ScreenHeight - fToY);
+		RunFrames(1);
+	}
+
+	internal static void PressKey(KeyCode eKey)
+	{
+		EngineHost.KeyDown(eKey);
+		RunFrames(1);
+		EngineHost.KeyUp(eKey);
+		RunFrames(1);
+	}
+
+	private static void NoteScene()
+	{
+		string strScene = Application.loadedLevelName;
+		if (ms_listScenes.Count == 0 || ms_listScenes[ms_listScenes.Count - 1] != strScene)
+		{
+			ms_listScenes.Add(strScene);
+		}
+		Stage stage = GetStage();
+		if (stage != null && !ReferenceEquals(stage, ms_lastStage))
+		{
+			ms_listStages.Add(stage.name);
+			ms_lastStage = stage;
+		}
+	}
+}
