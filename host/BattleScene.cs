@@ -32,16 +32,25 @@ namespace GameHost
 		}
 
 		// The Order castle on the left and the Chaos main camp on the right, each with three building places
-		// before it. In the tutorial a Chaos scout tower stands on the nearest Chaos place; its script makes
-		// the tower a target when its turn comes (src/Tutorial.cs).
-		private static List<Place> GetMap(bool bTutorial)
+		// beside and before it; the main buildings stand within the camera's borders (Consts.Battle.Camera),
+		// so that the camera can centre them. In the tutorial a Chaos scout tower stands on the nearest Chaos
+		// place; its script makes the tower a target when its turn comes (src/Tutorial.cs). A damaged cottage
+		// can stand on the Order place before the castle (src/BattleIntro.cs, the repair on map 1).
+		private static List<Place> GetMap(bool bTutorial, bool bDamagedCottage)
 		{
 			List<Place> listPlaces = new List<Place>();
-			listPlaces.Add(new Place("Castle", ELevelObj.Castle, ESide.Order, -25f, 0f, true));
-			listPlaces.Add(new Place("MainCamp", ELevelObj.MainCamp, ESide.Chaos, 25f, 0f, true));
+			listPlaces.Add(new Place("Castle", ELevelObj.Castle, ESide.Order, -17f, 0f, true));
+			listPlaces.Add(new Place("MainCamp", ELevelObj.MainCamp, ESide.Chaos, 17f, 0f, true));
 			listPlaces.Add(new Place("BuildingPlace", ELevelObj.BuildingPlace, ESide.Order, -17f, 8f, false));
 			listPlaces.Add(new Place("BuildingPlace", ELevelObj.BuildingPlace, ESide.Order, -17f, -8f, false));
-			listPlaces.Add(new Place("BuildingPlace", ELevelObj.BuildingPlace, ESide.Order, -10f, 0f, false));
+			if (bDamagedCottage)
+			{
+				listPlaces.Add(new Place("Cottage", ELevelObj.Cottage, ESide.Order, -10f, 0f, true));
+			}
+			else
+			{
+				listPlaces.Add(new Place("BuildingPlace", ELevelObj.BuildingPlace, ESide.Order, -10f, 0f, false));
+			}
 			listPlaces.Add(new Place("BuildingPlace", ELevelObj.BuildingPlace, ESide.Chaos, 17f, 8f, false));
 			listPlaces.Add(new Place("BuildingPlace", ELevelObj.BuildingPlace, ESide.Chaos, 17f, -8f, false));
 			if (bTutorial)
@@ -57,7 +66,7 @@ namespace GameHost
 
 		// Builds the scene of a battle of the side: the stage "Gameplay<Side>" ("Tutorial<Side>" in the tutorial,
 		// after a fade-out splash), the camera, lights, particle systems, settings and the map.
-		public static void Build(ESide eSide, bool bTutorial, bool bBattleIntro)
+		public static void Build(ESide eSide, bool bTutorial, bool bBattleIntro, bool bDamagedCottage)
 		{
 			string strStage = (bTutorial ? "Tutorial" : "Gameplay") + eSide;
 			if (bTutorial)
@@ -98,7 +107,7 @@ namespace GameHost
 			ValidMarketplaceItems validItems = Scenes.AddScript<ValidMarketplaceItems>(new GameObject("Marketplace"));
 			validItems.m_validItemsArray = listEnemyItems.ToArray();
 
-			foreach (Place place in GetMap(bTutorial))
+			foreach (Place place in GetMap(bTutorial, bDamagedCottage))
 			{
 				GameObject levelObj = new GameObject(place.m_strName);
 				levelObj.tag = "LevelObj";
@@ -107,6 +116,10 @@ namespace GameHost
 				data.m_levelObj = place.m_eLevelObj;
 				data.m_side = place.m_eSide;
 				data.m_destructable = place.m_bDestructable;
+				if (place.m_eLevelObj == ELevelObj.Cottage)
+				{
+					data.m_health = 0.4f;
+				}
 				AddRenderer<MeshRenderer>(levelObj);
 			}
 

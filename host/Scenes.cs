@@ -38,7 +38,7 @@ namespace GameHost
 				ESide eMapSide = eSide;
 				Register("CampaignMap" + eSide, () => BuildCampaignMap(eMapSide));
 			}
-			Register("TutorialOrderMap", () => BattleScene.Build(ESide.Order, true, false));
+			Register("TutorialOrderMap", () => BattleScene.Build(ESide.Order, true, false, false));
 			foreach (ESide eSide in ms_aSides)
 			{
 				ESide eMapSide = eSide;
@@ -46,11 +46,13 @@ namespace GameHost
 				{
 					// The first Order maps have a scripted intro (src/BattleIntro.cs: maps 0 to 2).
 					bool bBattleIntro = eSide == ESide.Order && nMap <= 2;
-					Register("Story" + eSide + "Map" + nMap, () => BattleScene.Build(eMapSide, false, bBattleIntro));
+					// The intro of map 1 repairs a damaged cottage before the castle.
+					bool bDamagedCottage = eSide == ESide.Order && nMap == 1;
+					Register("Story" + eSide + "Map" + nMap, () => BattleScene.Build(eMapSide, false, bBattleIntro, bDamagedCottage));
 				}
 				// The match against the computer when no opponent is found.
-				Register("Story" + eSide + "Map20", () => BattleScene.Build(eMapSide, false, false));
-				Register("Duel" + eSide + "Map1", () => BattleScene.Build(eMapSide, false, false));
+				Register("Story" + eSide + "Map20", () => BattleScene.Build(eMapSide, false, false, false));
+				Register("Duel" + eSide + "Map1", () => BattleScene.Build(eMapSide, false, false, false));
 				Register("EndGame" + eSide, () => BuildEndGame(eMapSide));
 			}
 		}

@@ -1,6 +1,5 @@
 public enum ELevelObj
 {
-    Unknown = -1,
     Castle = 0,
     Cottage,
     Temple,
@@ -13,6 +12,7 @@ public enum ELevelObj
     PoisonTower,
     BuildingPlace,
     Prop,
+    Unknown = BuildingPlace,
     None = BuildingPlace,
     Null = BuildingPlace,
     Home = BuildingPlace,

@@ -102,7 +102,8 @@ public static partial class Global
 				// Stars shown for the missions of a battle.
 				public static readonly int StarCount = 5;
 
-				// Pauses between the steps of the end of battle panel.
+				// Pauses between the steps of the end of battle panel. The panel is up (InitialDelay +
+				// ShowThePanelDelay) before the shop that a defeat opens over it after 1 s (src/EndGame.cs).
 				public static class Animations
 				{
 					public static readonly FixedPoint AfterGoldDelay = 0.5f;
@@ -111,7 +112,7 @@ public static partial class Global
 					public static readonly FixedPoint GiveDiamondsDelay = 0.4f;
 					public static readonly FixedPoint InitialDelay = 0.5f;
 					public static readonly FixedPoint ShowGoldReward = 1.5f;
-					public static readonly FixedPoint ShowThePanelDelay = 0.6f;
+					public static readonly FixedPoint ShowThePanelDelay = 0.4f;
 				}
 
 				public static class Stars
