@@ -9,6 +9,9 @@
 //   release X Y   release (one frame)
 //   key NAME      press and release a key, e.g. key Escape (two frames)
 //   wait N        run N frames
+//   wheel D       turn the mouse wheel by D (positive away from the user), then run a frame
+//   pause         leave the game as a phone does (focus lost, application paused), then run a frame
+//   resume        come back to it (application resumed, focus regained), then run a frame
 //   quit          quit the game and end the program
 //
 // X and Y are pixels of the 800x480 screen, counted from its top left corner. Empty lines and lines that
@@ -91,6 +94,23 @@ namespace GameHost
 			if (strCommand == "quit" && aWords.Length == 1)
 			{
 				EngineHost.Quit();
+			}
+			else if (strCommand == "wheel" && aWords.Length == 2 && TryParse(aWords[1], out fX))
+			{
+				EngineHost.ScrollWheel(fX);
+				RunFrames(1);
+			}
+			else if (strCommand == "pause" && aWords.Length == 1)
+			{
+				EngineHost.Focus(false);
+				EngineHost.Pause(true);
+				RunFrames(1);
+			}
+			else if (strCommand == "resume" && aWords.Length == 1)
+			{
+				EngineHost.Pause(false);
+				EngineHost.Focus(true);
+				RunFrames(1);
 			}
 			else if (strCommand == "wait" && aWords.Length == 2 && int.TryParse(aWords[1], out nFrames))
 			{

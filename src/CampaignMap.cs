@@ -239,7 +239,7 @@ public class CampaignMap : Stage
 			{
 				case EBattleStartType.Better:
 					Game.SharedState.PlayerDiamonds.Inc(Consts.Battle.StartBonuses.Better.PriceDiamonds);
-                    Game.MainServerCommunications.SendIngameTransactionMessage("Powerups", "Refund", "Better", "-", Consts.Battle.StartBonuses.Better.PriceDiamonds, "Gold");
+                    Game.MainServerCommunications.SendIngameTransactionMessage("Powerups", "Refund", "Better", "-", Consts.Battle.StartBonuses.Better.PriceDiamonds, "Diamonds");
 					break;
 				case EBattleStartType.Best:
 					Game.SharedState.PlayerDiamonds.Inc(Consts.Battle.StartBonuses.Best.PriceDiamonds);

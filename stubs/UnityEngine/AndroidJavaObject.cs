@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AndroidJavaObject and AndroidJavaClass, the bridge to the phone's Java side. There is no Java side here: calls are logged and answer nothing, static fields read as stand-in objects. A "Pay" call therefore never reports a payment.
+// Stand-in for the Unity engine: AndroidJavaObject and AndroidJavaClass, the bridge to the phone's Java side. There is no Java side here: calls are logged and answer nothing, static fields read as stand-in objects; a "Pay" call is answered unpaid ("index|0" to OnBillingResult), as the phone's billing answers a purchase that was not made.
 using System;
 
 namespace UnityEngine
@@ -14,7 +14,17 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args)
 		{
-			Debug.Log("AndroidJavaObject " + m_strName + "." + methodName + "(" + string.Join(", ", args) + "): no Java side, nothing answers");
+			Debug.Log("AndroidJavaObject " + m_strName + "." + methodName + "(" + string.Join(", ", args) + "): no Java side");
+			if (methodName == "Pay")
+			{
+				foreach (GameObject gameObject in Engine.AllGameObjects().ToArray())
+				{
+					foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
+					{
+						Messages.SendWithValue(behaviour, "OnBillingResult", args[0] + "|0");
+					}
+				}
+			}
 		}
 
 		// A Java object field reads as a stand-in object of that name; other fields read as their default.
