@@ -254,6 +254,12 @@ public static partial class Global
 			public static readonly float SnapMoveMult = 1.0f;
 		}
 
+		// The server that hands the payment SDKs a deal number. It is looked for on this machine.
+		public static class Billing
+		{
+			public static readonly string KeyServerAddress = "127.0.0.1";
+		}
+
 		// The main game server. It answers on this machine.
 		public static class MainServerCommunications
 		{

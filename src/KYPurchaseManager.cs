@@ -103,7 +103,7 @@ public class KYPurchaseManager : MonoBehaviour
 	IEnumerator Randomkey(string money, string info)
 	{
 		this.uid = SystemInfo.deviceUniqueIdentifier;
-		var url = "http://203.0.113.10/alipay/randomkey.php";
+		var url = "http://" + Global.Consts.Billing.KeyServerAddress + "/alipay/randomkey.php";
 
 		WWW www = new WWW(string.Format("{0}?uid={1}", url, this.uid));
 		

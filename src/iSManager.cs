@@ -68,7 +68,7 @@ public class iSManager : MonoBehaviour
 
     System.Collections.IEnumerator iSManagerPayWith(int money, string title)
     {
-        using (WWW www = new WWW("http://203.0.113.10:18880/randomkey.php"))
+        using (WWW www = new WWW("http://" + Global.Consts.Billing.KeyServerAddress + ":18880/randomkey.php"))
         {
             yield return www;
             iSPurchase.iSPay(money, www.text.Remove(www.text.Length - 1), title, "0", 0);

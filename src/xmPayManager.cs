@@ -99,7 +99,7 @@ public class xmPayManager : MonoBehaviour
             Debug.Log("No network");
             yield break;
         }
-        string url = "http://203.0.113.10/alipay/randomkey.php"; 
+        string url = "http://" + Global.Consts.Billing.KeyServerAddress + "/alipay/randomkey.php"; 
         WWW www;
 
             //发起http请求
