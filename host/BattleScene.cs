@@ -34,7 +34,9 @@ namespace GameHost
 		// The Order castle on the left and the Chaos main camp on the right, each with three building places
 		// beside and before it; the main buildings stand within the camera's borders (Consts.Battle.Camera),
 		// so that the camera can centre them. In the tutorial a Chaos scout tower stands on the nearest Chaos
-		// place; its script makes the tower a target when its turn comes (src/Tutorial.cs). A damaged cottage
+		// place; its script makes the tower a target when its turn comes (src/Tutorial.cs). An Order guard tower
+		// stands by the path of the tutorial's first goblins, which attack it (the castle is never a target) and
+		// fall to it; the three free Order places take the three towers that the player builds. A damaged cottage
 		// can stand on the Order place before the castle (src/BattleIntro.cs, the repair on map 1).
 		private static List<Place> GetMap(bool bTutorial, bool bDamagedCottage)
 		{
@@ -56,6 +58,7 @@ namespace GameHost
 			if (bTutorial)
 			{
 				listPlaces.Add(new Place("ScoutTower", ELevelObj.ScoutTower, ESide.Chaos, 10f, 0f, false));
+				listPlaces.Add(new Place("GuardTower", ELevelObj.GuardTower, ESide.Order, -12f, -5f, true));
 			}
 			else
 			{
@@ -92,7 +95,12 @@ namespace GameHost
 			new GameObject("Souls").AddComponent<ParticleSystem>();
 			new GameObject("SpellGlowParticles").AddComponent<ParticleSystem>();
 
-			Scenes.AddScript<InitialSettings>(new GameObject("InitialSettings"));
+			InitialSettings initialSettings = Scenes.AddScript<InitialSettings>(new GameObject("InitialSettings"));
+			if (bTutorial)
+			{
+				// The tutorial has the player buy three guard towers, then three paladins, while the battle stands still.
+				initialSettings.m_nOrderFood = 3 * Global.Consts.Battle.LevelObjs.Cost.GuardTower + 3 * Global.Consts.Battle.Warriors.Cost.Paladin;
+			}
 
 			// The items that the computer may use: all of the other side's.
 			ESide eEnemySide = eSide == ESide.Order ? ESide.Chaos : ESide.Order;

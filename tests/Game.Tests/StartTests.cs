@@ -127,6 +127,70 @@ public class StartTests : IDisposable
 		Assert.Equal("EndGameChaos" + eResult, GetStage().name);
 	}
 
+	[Fact]
+	public void AFirstStartPlaysTheTutorialBattleToItsEnd()
+	{
+		StartGame();
+		Assert.True(RunUntil(() => GetStage() is Battle, 600));
+		Tutorial tutorial = ((Battle)GetStage()).Tutorial;
+		// The back key: Play on the loading screen, once its button has come in.
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+
+		// What the steps ask for: the combat button at the top, the scout tower, the places for three
+		// towers and the orc that the camera centres, three paladins dragged up from the marketplace,
+		// the combat button again and the main camp.
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForAttack);
+		Tap(400, 17);
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetTower);
+		Tap(400, 252);
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForRetreat);
+		Tap(400, 17);
+		foreach (Tutorial.ETutorialPart eStep in new[] { Tutorial.ETutorialPart.WaitTillTower1Built, Tutorial.ETutorialPart.WaitTillTower2Built, Tutorial.ETutorialPart.WaitTillTower3Built })
+		{
+			PlayTutorialUntil(tutorial, eStep);
+			Swipe(400, 412, 400, 211);
+		}
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetOrc);
+		// The camera zooms in on the orc first.
+		RunFrames(60);
+		Tap(397, 219);
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForPaladinPurchase);
+		for (int i = 0; i < 3; i++)
+		{
+			Swipe(400, 412, 400, 200);
+			RunFrames(30);
+		}
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForAttack2);
+		Tap(400, 17);
+		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetMainCamp);
+		Tap(400, 247);
+
+		// The paladins destroy the main camp: the victory leads to the campaign map.
+		Assert.True(RunUntil(() => GetStage() is CampaignMap, 1500));
+		Assert.Equal("CampaignMapOrder", Application.loadedLevelName);
+		Assert.True(GetGame().SharedState.CompletedTutorial);
+	}
+
+	/// <summary>
+	/// Runs the tutorial until it comes to the step, closing each line of its story with a tap.
+	/// </summary>
+	private static void PlayTutorialUntil(Tutorial tutorial, Tutorial.ETutorialPart eStep)
+	{
+		StoryManager story = tutorial.StoryManager;
+		for (int i = 0; i < 1000 && tutorial.TutorialPart < (int)eStep; i++)
+		{
+			if (story.Visible && story.Skippable)
+			{
+				Tap(400, 240);
+				RunFrames(20);
+			}
+			RunFrames(1);
+		}
+		Assert.Equal(eStep, (Tutorial.ETutorialPart)tutorial.TutorialPart);
+		RunFrames(30);
+	}
+
 	/// <summary>
 	/// A fresh install: the data folder without a save, and a new run of the program.
 	/// </summary>
