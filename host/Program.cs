@@ -8,6 +8,7 @@
 //   move X Y      move while pressed (one frame)
 //   release X Y   release (one frame)
 //   key NAME      press and release a key, e.g. key Escape (two frames)
+//   type TEXT     type the text (one frame); a text field takes it after a tap on the field
 //   wait N        run N frames
 //   wheel D       turn the mouse wheel by D (positive away from the user), then run a frame
 //   pause         leave the game as a phone does (focus lost, application paused), then run a frame
@@ -115,6 +116,11 @@ namespace GameHost
 			else if (strCommand == "wait" && aWords.Length == 2 && int.TryParse(aWords[1], out nFrames))
 			{
 				RunFrames(nFrames);
+			}
+			else if (strCommand == "type" && aWords.Length == 2)
+			{
+				EngineHost.Type(aWords[1]);
+				RunFrames(1);
 			}
 			else if (strCommand == "key" && aWords.Length == 2 && Enum.TryParse(aWords[1], true, out eKey))
 			{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: GUI, the immediate-mode interface drawn in OnGUI; nothing is drawn and nothing is clicked or typed.
+// Stand-in for the Unity engine: GUI, the immediate-mode interface drawn in OnGUI; nothing is drawn or clicked, and a password field takes what the host types.
 namespace UnityEngine
 {
 	public class GUI
@@ -26,10 +26,18 @@ namespace UnityEngine
 			return false;
 		}
 
-		// No one types, so the text stays as it is.
+		// While the last press was inside the field (as a tap gives a phone's text field the keyboard), the characters typed
+		// this frame are added, up to maxLength.
 		public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style)
 		{
-			return password;
+			Vector2 vPress = Input.lastPressPosition;
+			float fY = Screen.height - vPress.y;
+			if (vPress.x < position.xMin || vPress.x >= position.xMax || fY < position.yMin || fY >= position.yMax)
+			{
+				return password;
+			}
+			string strText = password + Input.inputString;
+			return strText.Length > maxLength ? strText.Substring(0, maxLength) : strText;
 		}
 
 		// Runs the window's contents function, as Unity does each OnGUI, and returns the window's rectangle.

@@ -61,6 +61,10 @@ namespace UnityEngine
 		// Loads the first scene now: the one named, or the scene of index 0.
 		public static void Start(string firstScene = null)
 		{
+			// A failed System.Diagnostics assertion of the scripts is logged and play goes on, as in the engine.
+			System.Diagnostics.Trace.Listeners.Clear();
+			System.Diagnostics.Trace.Listeners.Add(new AssertLogListener());
+
 			Engine.Scene scene = firstScene == null ? Engine.FindScene(0) : Engine.FindScene(firstScene);
 			if (scene == null)
 			{
@@ -99,6 +103,12 @@ namespace UnityEngine
 			Input.EnqueueKey(key, false);
 		}
 
+		// Types text: Input.inputString holds it on the next frame.
+		public static void Type(string text)
+		{
+			Input.EnqueueText(text);
+		}
+
 		// Turns the mouse wheel: Input.GetAxis("Mouse ScrollWheel") reads the delta on the next frame.
 		public static void ScrollWheel(float delta)
 		{
@@ -133,6 +143,22 @@ namespace UnityEngine
 		public static bool HasQuit
 		{
 			get { return Engine.s_bHasQuit; }
+		}
+
+		private class AssertLogListener : System.Diagnostics.TraceListener
+		{
+			public override void Write(string message)
+			{
+			}
+
+			public override void WriteLine(string message)
+			{
+			}
+
+			public override void Fail(string message, string detailMessage)
+			{
+				Debug.LogError("Assertion failed: " + message);
+			}
 		}
 
 		// For tests: destroys every object (OnDisable/OnDestroy are sent), forgets the scenes, coroutines, queued input and the PlayerPrefs read (not the file), and sets the clock, time scale and screen back. DataFolder, FrameSeconds and Platform stay as set.

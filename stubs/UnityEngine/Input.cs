@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input, fed by the host (EngineHost.Press/Move/Release, KeyDown/KeyUp, ScrollWheel). Events are applied at the start of the next frame, at most one pointer event and one change per key a frame, so a press and its release always fall on different frames. The one pointer is both the left mouse button and touch 0.
+// Stand-in for the Unity engine: Input, fed by the host (EngineHost.Press/Move/Release, KeyDown/KeyUp, ScrollWheel, Type). Events are applied at the start of the next frame, at most one pointer event and one change per key a frame, so a press and its release always fall on different frames. The one pointer is both the left mouse button and touch 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,6 +13,7 @@ namespace UnityEngine
 			KeyDown,
 			KeyUp,
 			Scroll,
+			Text,
 		}
 
 		private struct InputEvent
@@ -21,6 +22,7 @@ namespace UnityEngine
 			internal float m_fX;
 			internal float m_fY;
 			internal KeyCode m_eKey;
+			internal string m_strText;
 		}
 
 		private static Queue<InputEvent> s_queueEvents = new Queue<InputEvent>();
@@ -28,6 +30,7 @@ namespace UnityEngine
 		private static bool s_bPointerDown;
 		private static bool s_bPointerEventThisFrame;
 		private static Vector2 s_vPointer = Vector2.zero;
+		private static Vector2 s_vLastPress = new Vector2(-1f, -1f);
 		private static Touch[] s_arrTouches = new Touch[0];
 		private static TouchPhase s_eTouchPhase;
 		private static bool s_bTouchEndedThisFrame;
@@ -37,6 +40,7 @@ namespace UnityEngine
 		private static HashSet<KeyCode> s_setKeysChanged = new HashSet<KeyCode>();
 
 		private static float s_fScrollWheel;
+		private static string s_strInputString = string.Empty;
 		private static LocationService s_location = new LocationService();
 
 		// The pointer in screen pixels, origin at the bottom left.
@@ -78,6 +82,18 @@ namespace UnityEngine
 			get { return s_location; }
 		}
 
+		// The characters typed this frame.
+		internal static string inputString
+		{
+			get { return s_strInputString; }
+		}
+
+		// Where the pointer last went down, origin at the bottom left; a text field there has the keyboard.
+		internal static Vector2 lastPressPosition
+		{
+			get { return s_vLastPress; }
+		}
+
 		// ePointerEvent is Press, Move or Release.
 		internal static void EnqueuePointer(EInputEvent ePointerEvent, float x, float y)
 		{
@@ -104,6 +120,14 @@ namespace UnityEngine
 			s_queueEvents.Enqueue(inputEvent);
 		}
 
+		internal static void EnqueueText(string strText)
+		{
+			InputEvent inputEvent = new InputEvent();
+			inputEvent.m_eEvent = EInputEvent.Text;
+			inputEvent.m_strText = strText;
+			s_queueEvents.Enqueue(inputEvent);
+		}
+
 		// Applies the queued events that fit into this frame, in order.
 		internal static void NextFrame()
 		{
@@ -111,6 +135,7 @@ namespace UnityEngine
 			s_setKeysDown.Clear();
 			s_setKeysChanged.Clear();
 			s_fScrollWheel = 0f;
+			s_strInputString = string.Empty;
 			s_bTouchEndedThisFrame = false;
 			s_eTouchPhase = TouchPhase.Stationary;
 			while (s_queueEvents.Count > 0 && FitsThisFrame(s_queueEvents.Peek()))
@@ -149,6 +174,10 @@ namespace UnityEngine
 					if (inputEvent.m_eEvent == EInputEvent.Press)
 					{
 						s_eTouchPhase = s_bPointerDown ? TouchPhase.Moved : TouchPhase.Began;
+						if (!s_bPointerDown)
+						{
+							s_vLastPress = s_vPointer;
+						}
 						s_bPointerDown = true;
 					}
 					else if (inputEvent.m_eEvent == EInputEvent.Release)
@@ -175,6 +204,9 @@ namespace UnityEngine
 				case EInputEvent.Scroll:
 					s_fScrollWheel += inputEvent.m_fX;
 					break;
+				case EInputEvent.Text:
+					s_strInputString += inputEvent.m_strText;
+					break;
 			}
 		}
 
@@ -200,12 +232,14 @@ namespace UnityEngine
 			s_bPointerDown = false;
 			s_bPointerEventThisFrame = false;
 			s_vPointer = Vector2.zero;
+			s_vLastPress = new Vector2(-1f, -1f);
 			s_arrTouches = new Touch[0];
 			s_bTouchEndedThisFrame = false;
 			s_setKeysHeld.Clear();
 			s_setKeysDown.Clear();
 			s_setKeysChanged.Clear();
 			s_fScrollWheel = 0f;
+			s_strInputString = string.Empty;
 			s_location = new LocationService();
 		}
 	}
