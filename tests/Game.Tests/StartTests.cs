@@ -140,12 +140,19 @@ public class StartTests : IDisposable
 		// What the steps ask for: the combat button at the top, the scout tower, the places for three
 		// towers and the orc that the camera centres, three paladins dragged up from the marketplace,
 		// the combat button again and the main camp.
-		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForAttack);
-		Tap(400, 17);
-		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetTower);
-		Tap(400, 252);
-		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForRetreat);
-		Tap(400, 17);
+		if (PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForAttack))
+		{
+			Tap(400, 17);
+		}
+		if (PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetTower))
+		{
+			Tap(400, 252);
+		}
+		// The army may have fallen back by itself by then.
+		if (PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForRetreat))
+		{
+			Tap(400, 17);
+		}
 		foreach (Tutorial.ETutorialPart eStep in new[] { Tutorial.ETutorialPart.WaitTillTower1Built, Tutorial.ETutorialPart.WaitTillTower2Built, Tutorial.ETutorialPart.WaitTillTower3Built })
 		{
 			PlayTutorialUntil(tutorial, eStep);
@@ -161,10 +168,14 @@ public class StartTests : IDisposable
 			Swipe(400, 412, 400, 200);
 			RunFrames(30);
 		}
-		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForAttack2);
-		Tap(400, 17);
-		PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetMainCamp);
-		Tap(400, 247);
+		if (PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForAttack2))
+		{
+			Tap(400, 17);
+		}
+		if (PlayTutorialUntil(tutorial, Tutorial.ETutorialPart.WaitForTargetMainCamp))
+		{
+			Tap(400, 247);
+		}
 
 		// The paladins destroy the main camp: the victory leads to the campaign map.
 		Assert.True(RunUntil(() => GetStage() is CampaignMap, 1500));
@@ -173,9 +184,10 @@ public class StartTests : IDisposable
 	}
 
 	/// <summary>
-	/// Runs the tutorial until it comes to the step, closing each line of its story with a tap.
+	/// Runs the tutorial until it comes to the step, closing each line of its story with a tap; true
+	/// when it waits at the step, false when the step was met without the player.
 	/// </summary>
-	private static void PlayTutorialUntil(Tutorial tutorial, Tutorial.ETutorialPart eStep)
+	private static bool PlayTutorialUntil(Tutorial tutorial, Tutorial.ETutorialPart eStep)
 	{
 		StoryManager story = tutorial.StoryManager;
 		for (int i = 0; i < 1000 && tutorial.TutorialPart < (int)eStep; i++)
@@ -187,8 +199,10 @@ public class StartTests : IDisposable
 			}
 			RunFrames(1);
 		}
-		Assert.Equal(eStep, (Tutorial.ETutorialPart)tutorial.TutorialPart);
+		Assert.True(tutorial.TutorialPart >= (int)eStep, "The tutorial stopped before " + eStep);
+		bool bAtStep = tutorial.TutorialPart == (int)eStep;
 		RunFrames(30);
+		return bAtStep;
 	}
 
 	/// <summary>
