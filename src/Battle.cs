@@ -4132,7 +4132,7 @@ public class Battle : Stage
 		// The refund is cost × level × the sell multiplier × the health fraction, rounded, with a
 		// minimum of 1. Example: cost 100, level 2, multiplier 0.5 and half health give 50.
 		int nSellValue = Math.Max( 1, MathFixed.RoundToInt( fCost * building.Soul.Level * Global.Consts.Battle.LevelObjs.SellMult * fSellProc ) );
-		EBattleResource eResource = ( EBattleResource ) ( ( Game.SharedState.Side == ESide.Order ) ? EBattleResource.OrderFood : EBattleResource.ChaosFood );
+		EBattleResource eResource = ( EBattleResource ) ( ( building.Side == ESide.Order ) ? EBattleResource.OrderFood : EBattleResource.ChaosFood );
 
 		m_gameResourcesCurrent.IncrementTowardsMax( eResource, nSellValue );
 
