@@ -103,7 +103,7 @@ namespace GameHost
 			}
 
 			// The items that the computer may use: all of the other side's.
-			ESide eEnemySide = eSide == ESide.Order ? ESide.Chaos : ESide.Order;
+			ESide eEnemySide = ItemDataManager.GetEnemySide(eSide);
 			List<EMarketplaceItem> listEnemyItems = new List<EMarketplaceItem>();
 			foreach (EMarketplaceItem eItem in Enum.GetValues(typeof(EMarketplaceItem)))
 			{

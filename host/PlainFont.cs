@@ -49,7 +49,7 @@ namespace GameHost
 			setChars.Add(Texts.DiamondCharacter);
 			foreach (string strPath in new string[] { "Texts/Texts", "Texts/Currencies" })
 			{
-				TextAsset textAsset = (TextAsset)Resources.Load(strPath, typeof(TextAsset));
+				TextAsset textAsset = Global.Helper.GetTextAsset(strPath);
 				if (textAsset == null)
 				{
 					continue;

@@ -32,7 +32,6 @@ public class ActionServer
 	protected const float PingInterval = 1f;
 
 	protected static EState ms_eState = EState.Undefined;
-	protected static bool ms_bStartCoRoutime = true;
 	protected static ActionServer ms_sessionOwner;
 
 	protected Game m_game;
@@ -73,7 +72,7 @@ public class ActionServer
 	/// </summary>
 	public static bool StartCoRoutime
 	{
-		get { return ms_bStartCoRoutime; }
+		get { return ms_sessionOwner == null; }
 	}
 
 	public static bool IsWaitingForOpponent()
@@ -122,7 +121,7 @@ public class ActionServer
 	/// </summary>
 	public void Start()
 	{
-		if ( !ms_bStartCoRoutime )
+		if ( ms_sessionOwner != null )
 		{
 			return;
 		}
@@ -135,7 +134,6 @@ public class ActionServer
 		m_nSession++;
 
 		ms_sessionOwner = this;
-		ms_bStartCoRoutime = false;
 		ms_eState = EState.Undefined;
 		m_game.StartCoroutine( Communicate( m_nSession ) );
 	}
@@ -347,7 +345,6 @@ public class ActionServer
 		{
 			ms_sessionOwner = null;
 			ms_eState = EState.Undefined;
-			ms_bStartCoRoutime = true;
 		}
 	}
 }

@@ -87,17 +87,7 @@ public class MainServerCommunications
 	/// </summary>
 	public void SendProgressUpdate()
 	{
-		LinkedList<string> messages = m_game.SharedState.UnsentServerMessagesList;
-		LinkedListNode<string> node = messages.First;
-		while( node != null )
-		{
-			LinkedListNode<string> next = node.Next;
-			if( node.Value.Contains( "&type=Progress&" ) )
-			{
-				messages.Remove( node );
-			}
-			node = next;
-		}
+		RemoveUnsentMessages( strMessage => strMessage.Contains( "&type=Progress&" ) );
 
 		// The message takes its id before the save is made, so a game restored from this save
 		// counts on past it; the server gives the save to a game whose next id is not past it.
@@ -211,7 +201,7 @@ public class MainServerCommunications
 		StringBuilder message = new StringBuilder();
 		message.Append( "id=" ).Append( nID );
 		message.Append( "&type=" ).Append( strType );
-		message.Append( "&time=" ).Append( (long)( DateTime.UtcNow - ms_unixEpoch ).TotalSeconds );
+		message.Append( "&time=" ).Append( Global.Math.GetUnixTimestamp() );
 		for( int i = 0; i < aKeysAndValues.Length; i += 2 )
 		{
 			message.Append( '&' ).Append( aKeysAndValues[ i ] ).Append( '=' ).Append( Escape( aKeysAndValues[ i + 1 ] ) );
@@ -222,14 +212,33 @@ public class MainServerCommunications
 	}
 
 	/// <summary>
+	/// Drops the queued messages that match and gives how many were dropped.
+	/// </summary>
+	protected int RemoveUnsentMessages( Predicate<string> match )
+	{
+		int nRemoved = 0;
+		LinkedList<string> messages = m_game.SharedState.UnsentServerMessagesList;
+		LinkedListNode<string> node = messages.First;
+		while( node != null )
+		{
+			LinkedListNode<string> next = node.Next;
+			if( match( node.Value ) )
+			{
+				messages.Remove( node );
+				nRemoved++;
+			}
+			node = next;
+		}
+		return nRemoved;
+	}
+
+	/// <summary>
 	/// The flat string is what SharedStateManager saves; it is rebuilt whenever the list changes.
 	/// </summary>
 	protected void UpdateUnsentServerMessages()
 	{
 		SharedState sharedState = m_game.SharedState;
-		string[] messages = new string[ sharedState.UnsentServerMessagesList.Count ];
-		sharedState.UnsentServerMessagesList.CopyTo( messages, 0 );
-		sharedState.UnsentServerMessages = string.Join( Global.Consts.MainServerCommunications.MessagesSeparator, messages );
+		sharedState.UnsentServerMessages = string.Join( Global.Consts.MainServerCommunications.MessagesSeparator, sharedState.UnsentServerMessagesList );
 	}
 
 	/// <summary>
@@ -247,11 +256,8 @@ public class MainServerCommunications
 			if( m_game.SharedState.UnsentServerMessagesList.Count > 0 || bAnswerIsOld )
 			{
 				SharedState sharedState = m_game.SharedState;
-				string[] messages = new string[ sharedState.UnsentServerMessagesList.Count ];
-				sharedState.UnsentServerMessagesList.CopyTo( messages, 0 );
-
 				WWW www = new WWW( GetURL( "messages" ) + "&next=" + sharedState.NextSendMessageID,
-					Encoding.UTF8.GetBytes( string.Join( "\n", messages ) ) );
+					Encoding.UTF8.GetBytes( string.Join( "\n", sharedState.UnsentServerMessagesList ) ) );
 				yield return www;
 
 				if( www.error == null )
@@ -274,17 +280,7 @@ public class MainServerCommunications
 
 		// The server confirms by id every message it has got, also one that it had got before.
 		HashSet<string> confirmedIDs = new HashSet<string>( GetValue( answer, "confirmed" ).Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) );
-		LinkedListNode<string> node = sharedState.UnsentServerMessagesList.First;
-		while( node != null )
-		{
-			LinkedListNode<string> next = node.Next;
-			if( confirmedIDs.Contains( GetMessageID( node.Value ) ) )
-			{
-				sharedState.UnsentServerMessagesList.Remove( node );
-				sharedState.ServerReceivedMessagesCount++;
-			}
-			node = next;
-		}
+		sharedState.ServerReceivedMessagesCount += RemoveUnsentMessages( strMessage => confirmedIDs.Contains( GetMessageID( strMessage ) ) );
 		UpdateUnsentServerMessages();
 
 		ms_strGifts = GetValue( answer, "gifts" );

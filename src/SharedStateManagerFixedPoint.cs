@@ -1,5 +1,3 @@
-using System;
-
 public partial class SharedStateManager{
 
     /// <summary>
@@ -8,25 +6,8 @@ public partial class SharedStateManager{
     protected void ProcessFixedPointVariable( ref FixedPoint rfValue, string strTag,
                                               FixedPoint fDefaultValue, EOperation eOperation ){
 
-        switch ( eOperation ) {
-            case EOperation.Load:
-                try {
-                    if ( m_dictSaveData.ContainsKey( strTag ) )
-                        rfValue = new FixedPoint(
-                            Int32.Parse( Global.Helper.ConvertHexToString( m_dictSaveData[ strTag ] ) ),
-                            true );
-                    else
-                        rfValue = fDefaultValue;
-                }
-                catch ( Exception ) {
-                    rfValue = fDefaultValue;
-                }
-                break;
-            case EOperation.Save:
-                m_strSave += ( m_strSave == String.Empty ? String.Empty : m_strMarker );
-                m_strSave += strTag + m_strMarker
-                             + Global.Helper.ConvertStringToHex( rfValue.m_nRawValue.ToString( ) );
-                break;
-        }
+        int nRawValue = rfValue.m_nRawValue;
+        ProcessIntVariable( ref nRawValue, strTag, fDefaultValue.m_nRawValue, eOperation );
+        rfValue = new FixedPoint( nRawValue, true );
     }
 }
