@@ -2015,7 +2015,7 @@ public class Battle : Stage
 		}
 
 		// If object currently exists it should match the type of object to be created.
-		if ( selectedLevelObj.LevelObj != ELevelObj.Unknown && selectedLevelObj.LevelObj != eBuildingToBuild )
+		if ( selectedLevelObj.LevelObj != ELevelObj.BuildingPlace && selectedLevelObj.LevelObj != eBuildingToBuild )
 		{
 			return false;
 		}
@@ -2089,7 +2089,7 @@ public class Battle : Stage
 			return false;
 		}
 
-		if ( place.LevelObj == ELevelObj.Unknown )
+		if ( place.LevelObj == ELevelObj.BuildingPlace )
 		{
 			// Build.
 			if ( place.Side == Game.SharedState.Side ) {
@@ -2310,7 +2310,7 @@ public class Battle : Stage
 		{
 			ELevelObj eLevelObjInGrid = levelObjModel.LevelObj;
 
-			if ( eLevelObjInGrid == ELevelObj.Unknown )
+			if ( eLevelObjInGrid == ELevelObj.BuildingPlace )
 			{
 				++nFreeBuildingSlots;
 			}
@@ -4058,7 +4058,7 @@ public class Battle : Stage
 					if ( eSelectedSide == Game.SharedState.Side
 						&& eSelectedBuildingType != ELevelObj.Castle
 						&& eSelectedBuildingType != ELevelObj.MainCamp
-						&& eSelectedBuildingType != ELevelObj.Unknown
+						&& eSelectedBuildingType != ELevelObj.BuildingPlace
 						&& eSelectedBuildingType != ELevelObj.Prop
 						&& bCanShowButton
 						&& !selectedLevelObjSoul.GUI.SellButton.IsVisible() )
@@ -4290,7 +4290,7 @@ public class Battle : Stage
 		// Can't sell buildings without levels.
 		ELevelObj eBuildingToSell = levelObjModel.LevelObj;
 
-		if ( eBuildingToSell == ELevelObj.Unknown || eBuildingToSell == ELevelObj.Castle || eBuildingToSell == ELevelObj.MainCamp || eBuildingToSell == ELevelObj.Unknown )
+		if ( eBuildingToSell == ELevelObj.BuildingPlace || eBuildingToSell == ELevelObj.Castle || eBuildingToSell == ELevelObj.MainCamp || eBuildingToSell == ELevelObj.Unknown )
 		{
 			return false;
 		}
@@ -4356,7 +4356,7 @@ public class Battle : Stage
 			LevelObjModel levelObjModel = m_god.CreateLevelObj( objParent.gameObject, levelObjData.m_level, pos, fRot );
 			levelObjModel.HealthNow = Math.Max( 0, MathFixed.RoundToInt( levelObjModel.HealthNow * levelObjData.m_health ) );
 
-			if ( levelObjModel.LevelObj != ELevelObj.Unknown )
+			if ( levelObjModel.LevelObj != ELevelObj.BuildingPlace )
 			{
 				levelObjModel.Soul.ShowGUI();
 			}

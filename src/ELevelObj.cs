@@ -1,5 +1,6 @@
 public enum ELevelObj
 {
+    Unknown = -1,
     Castle = 0,
     Cottage,
     Temple,
@@ -12,7 +13,6 @@ public enum ELevelObj
     PoisonTower,
     BuildingPlace,
     Prop,
-    Unknown = BuildingPlace,
     None = BuildingPlace,
     Null = BuildingPlace,
     Home = BuildingPlace,

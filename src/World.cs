@@ -756,8 +756,8 @@ public class WorldLevelObjManager
         foreach (LevelObjModel model in List(eSide))
         {
             ELevelObj eLevelObj = model.LevelObj;
-            // Castles and unknown objects do not count as remaining buildings.
-            if (eLevelObj != ELevelObj.Castle && eLevelObj != ELevelObj.Unknown)
+            // Castles and empty building places do not count as remaining buildings.
+            if (eLevelObj != ELevelObj.Castle && eLevelObj != ELevelObj.BuildingPlace)
             {
                 bReturn = true;
                 break;
@@ -821,8 +821,8 @@ public class WorldLevelObjManager
         foreach(LevelObjModel model in List(eValidSide))
         {
             ELevelObj eLevelObj = model.LevelObj;
-            // Castles, unknown objects and indestructible buildings are never chosen as targets.
-            if (eLevelObj != ELevelObj.Castle && eLevelObj != ELevelObj.Unknown && model.Destructable)
+            // Castles, empty building places and indestructible buildings are never chosen as targets.
+            if (eLevelObj != ELevelObj.Castle && eLevelObj != ELevelObj.BuildingPlace && model.Destructable)
             {
                 FixedPoint fCurrentHealth = model.HealthNow;
                 if (fCurrentHealth > (FixedPoint)0.0f)
