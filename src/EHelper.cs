@@ -71,6 +71,6 @@ public enum EHelper
     LockedItem,
     TipUpgradeMainBuilding,
     TipOneMainBuilding,
-    TipReanimateSpellOnUnits,
-    TipDefensiveSpellOnUnits,
+    TipReanimateSpellOnUnits = TipWarriorSpellOnDeadWarriors,
+    TipDefensiveSpellOnUnits = TipWarriorSpellOnWarriors,
 }
