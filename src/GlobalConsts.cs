@@ -160,18 +160,19 @@ public static partial class Global
 			}
 
 			// The packs of gold and diamonds for real money, one a button of the panel's 2x2 grid. The
-			// price tables are shared by both currencies and indexed like the option tables.
+			// price tables are shared by both currencies and indexed like the option tables. Button 0 is the largest
+			// and dearest pack: each amount is what AutoControl.PurchaseSuccess credits for the code that its button sends.
 			public static class PurchasePanel
 			{
-				public static readonly int[] DiamondOptions = new int[] { 20, 60, 150, 400 };
-				public static readonly string[] DiamondSpecialTexts = new string[] { "40", "120", "300", "800" };
-				public static readonly string[] DiamondTexts = new string[] { "20", "60", "150", "400" };
-				public static readonly int[] GoldOptions = new int[] { 5000, 15000, 40000, 100000 };
-				public static readonly string[] GoldSpecialTexts = new string[] { "10000", "30000", "80000", "200000" };
-				public static readonly string[] GoldTexts = new string[] { "5000", "15000", "40000", "100000" };
-				public static readonly FixedPoint[] PricesCHN = new FixedPoint[] { 6, 18, 45, 98 };
-				public static readonly FixedPoint[] PricesHKD = new FixedPoint[] { 8, 23, 55, 118 };
-				public static readonly FixedPoint[] PricesUSD = new FixedPoint[] { 0.99f, 2.99f, 6.99f, 14.99f };
+				public static readonly int[] DiamondOptions = new int[] { 100, 50, 20, 6 };
+				public static readonly string[] DiamondSpecialTexts = new string[] { "200", "100", "40", "12" };
+				public static readonly string[] DiamondTexts = new string[] { "100", "50", "20", "6" };
+				public static readonly int[] GoldOptions = new int[] { 80000, 40000, 16500, 5500 };
+				public static readonly string[] GoldSpecialTexts = new string[] { "160000", "80000", "33000", "11000" };
+				public static readonly string[] GoldTexts = new string[] { "80000", "40000", "16500", "5500" };
+				public static readonly FixedPoint[] PricesCHN = new FixedPoint[] { 98, 45, 18, 6 };
+				public static readonly FixedPoint[] PricesHKD = new FixedPoint[] { 118, 55, 23, 8 };
+				public static readonly FixedPoint[] PricesUSD = new FixedPoint[] { 14.99f, 6.99f, 2.99f, 0.99f };
 			}
 
 			public static class ShopButton
