@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AndroidJavaObject and AndroidJavaClass, the bridge to the phone's Java side. There is no Java side here: calls are logged and answer nothing, static fields read as stand-in objects; a "Pay" call is answered unpaid ("index|0" to OnBillingResult), as the phone's billing answers a purchase that was not made.
+// Stand-in for the Unity engine: AndroidJavaObject and AndroidJavaClass, the bridge to the phone's Java side. There is no Java side here: calls are logged and answer nothing, static fields read as stand-in objects; a "Pay" call is answered unpaid ("index|0" to OnBillingResult, "|0" for a call with no index), as the phone's billing answers a purchase that was not made; a "CallExit" call is answered as the phone's exit dialog when the player confirms it (ExitForDianXin).
 using System;
 
 namespace UnityEngine
@@ -17,12 +17,21 @@ namespace UnityEngine
 			Debug.Log("AndroidJavaObject " + m_strName + "." + methodName + "(" + string.Join(", ", args) + "): no Java side");
 			if (methodName == "Pay")
 			{
-				foreach (GameObject gameObject in Engine.AllGameObjects().ToArray())
+				SendToAll("OnBillingResult", (args.Length > 0 ? args[0] : "") + "|0");
+			}
+			else if (methodName == "CallExit")
+			{
+				SendToAll("ExitForDianXin", "");
+			}
+		}
+
+		private static void SendToAll(string methodName, string value)
+		{
+			foreach (GameObject gameObject in Engine.AllGameObjects().ToArray())
+			{
+				foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
 				{
-					foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
-					{
-						Messages.SendWithValue(behaviour, "OnBillingResult", args[0] + "|0");
-					}
+					Messages.SendWithValue(behaviour, methodName, value);
 				}
 			}
 		}

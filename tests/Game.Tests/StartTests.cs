@@ -91,15 +91,8 @@ public class StartTests : IDisposable
 		CloseShop();
 		SwitchSide();
 
-		// The first Chaos battle marker, Fight on its missions panel, a Normal start.
-		Tap(546, 240);
-		RunFrames(60);
-		Tap(495, 429);
-		RunFrames(60);
-		Tap(190, 435);
-		Assert.True(RunUntil(() => GetStage() is Battle, 300));
+		Battle battle = StartFirstBattle();
 		Assert.Equal("StoryChaosMap0", Application.loadedLevelName);
-		Battle battle = (Battle)GetStage();
 		Assert.Equal("GameplayChaos", battle.name);
 
 		// The back key: Play on the loading screen, once its button has come in.
@@ -109,19 +102,8 @@ public class StartTests : IDisposable
 
 		// Nobody gives orders on the player's side: the battle ends when a main building falls.
 		// What the game logs meanwhile is kept, to see that nothing failed.
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
-		{
-			Assert.True(RunUntil(() => GetStage() is EndGame, 6000));
-		}
-		finally
-		{
-			Console.SetOut(console);
-			Console.Write(log.ToString());
-		}
-		Assert.DoesNotContain("Exception:", log.ToString());
+		string strLog = Logged(() => Assert.True(RunUntil(() => GetStage() is EndGame, 6000)));
+		Assert.DoesNotContain("Exception:", strLog);
 		Assert.Equal("EndGameChaos", Application.loadedLevelName);
 		ELastGame eResult = GetGame().SharedState.LastGame;
 		Assert.Equal("EndGameChaos" + eResult, GetStage().name);
@@ -181,6 +163,119 @@ public class StartTests : IDisposable
 		Assert.True(RunUntil(() => GetStage() is CampaignMap, 1500));
 		Assert.Equal("CampaignMapOrder", Application.loadedLevelName);
 		Assert.True(GetGame().SharedState.CompletedTutorial);
+	}
+
+	[Fact]
+	public void TheBackKeyOnTheCampaignMapQuitsAndTheNextStartKeepsWhatWasSpent()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		int nGold = GetGame().SharedState.PlayerGold.Get();
+
+		// The phone's exit dialog, confirmed; the game quits a second later.
+		PressKey(KeyCode.Escape);
+		Assert.True(RunUntil(() => EngineHost.HasQuit, 45));
+
+		NewProcess();
+		StartGame();
+		WaitForCampaignMap();
+		Assert.Equal(nGold, GetGame().SharedState.PlayerGold.Get());
+	}
+
+	[Fact]
+	public void EachPackOfGoldAndDiamondsCreditsTheAmountThatItShows()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+
+		// The gold and diamond bars at the top open "Buy gold" and "Buy diamonds".
+		BuyEachPack(190, Global.Consts.Campaign.PurchasePanel.GoldTexts, () => GetGame().SharedState.PlayerGold.Get());
+		BuyEachPack(400, Global.Consts.Campaign.PurchasePanel.DiamondTexts, () => GetGame().SharedState.PlayerDiamonds.Get());
+	}
+
+	/// <summary>
+	/// Opens the purchase panel from its currency bar and taps each pack's button, from button 0 on;
+	/// the phone's billing answers unpaid, and the test answers the same code paid.
+	/// </summary>
+	private static void BuyEachPack(float fBarX, string[] astrShown, Func<int> getAmount)
+	{
+		float[] afPackX = { 550, 280, 550, 280 };
+		float[] afPackY = { 424, 424, 254, 254 };
+		Tap(fBarX, 21);
+		RunFrames(60);
+		for (int i = 0; i < afPackX.Length; i++)
+		{
+			string strLog = Logged(() => Tap(afPackX[i], afPackY[i]));
+			string strCode = System.Text.RegularExpressions.Regex.Match(strLog, @"BillingResult=(\d+)\|0").Groups[1].Value;
+			int nBefore = getAmount();
+			GameObject.Find("AutoControl").SendMessage("OnBillingResult", strCode + "|1");
+			Assert.Equal(int.Parse(astrShown[i]), getAmount() - nBefore);
+		}
+		Tap(fBarX, 21);
+		RunFrames(60);
+	}
+
+	[Fact]
+	public void TheSuperchargedOfferForAWarriorIsBoughtOnceAndTheBattleStarts()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		SwitchSide();
+		Battle battle = StartFirstBattle();
+		RunFrames(100);
+
+		// The loading screen's offer, as it comes up on a later map, for the goblins.
+		GetGame().SharedState.PlayerDiamonds.Inc(Global.Consts.Battle.SuperchargedOffer.CostDiamonds);
+		int nDiamonds = GetGame().SharedState.PlayerDiamonds.Get();
+		battle.BattleGUI.OfferItem = EMarketplaceItem.Warrior_Goblin;
+		battle.BattleGUI.SetupSuperOfferPanel();
+		battle.BattleGUI.SuperOfferPanel.Visible = true;
+		RunFrames(30);
+		Entity2D buy = battle.BattleGUI.SuperOfferPanel.BtnBuyWithDiamonds.Button.Entity;
+		string strLog = Logged(() => Tap((float)buy.CenterPos.x, (float)buy.CenterPos.y));
+
+		Assert.DoesNotContain("Exception:", strLog);
+		Assert.Equal(nDiamonds - Global.Consts.Battle.SuperchargedOffer.CostDiamonds, GetGame().SharedState.PlayerDiamonds.Get());
+		Assert.Equal(EMarketplaceItem.Warrior_Goblin, ItemDataManager.ms_eSuperchargedItem);
+		Assert.False(battle.BattleGUI.SuperOfferPanel.Visible);
+		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+	}
+
+	/// <summary>
+	/// The first battle marker of the map, Fight on its missions panel, a Normal start: the battle's loading screen.
+	/// </summary>
+	private static Battle StartFirstBattle()
+	{
+		Tap(546, 240);
+		RunFrames(60);
+		Tap(495, 429);
+		RunFrames(60);
+		Tap(190, 435);
+		Assert.True(RunUntil(() => GetStage() is Battle, 300));
+		return (Battle)GetStage();
+	}
+
+	/// <summary>
+	/// What the game logs while the action runs; it goes to the console as well.
+	/// </summary>
+	private static string Logged(Action action)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+			Console.Write(log.ToString());
+		}
+		return log.ToString();
 	}
 
 	/// <summary>
