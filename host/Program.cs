@@ -1,7 +1,10 @@
 // The start program, which does the engine's part of starting the game: it registers the scenes, loads
 // scene 0 and runs the frame loop at a fixed screen size, with input read from standard input, one command a
 // line; what the game logs goes to standard output. PlayerPrefs (the save) is kept in PlayerPrefs.txt beside
-// the program, so a later start loads it.
+// the program, so a later start loads it; --data DIR keeps it in DIR instead, and DIR is the install that the
+// device id stands for, so two copies with two folders are two phones (Resources are read beside the program
+// either way). --realtime paces the frames at the frame time (1/30 s each) instead of running them as fast as
+// it can, so that a wait takes its real time, as the servers and another copy of the game see it.
 //
 //   tap X Y       press at X, Y, hold for a finger's tap (4 frames), then release there (5 frames in all)
 //   press X Y     press (one frame)
@@ -19,7 +22,9 @@
 // start with # are skipped. At the end of the input the game quits, unless --frames N asks for a run of N
 // frames in all: then frames run until there are N, and the game quits at the N-th frame whatever the input.
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.Threading;
 using UnityEngine;
 
 namespace GameHost
@@ -33,6 +38,8 @@ namespace GameHost
 
 		private static int ms_nFrames;
 		private static int ms_nMaxFrames = -1;
+		// The wall time since the start when --realtime paces the frames, else null.
+		private static Stopwatch ms_realTime;
 
 		public static int Main(string[] args)
 		{
@@ -42,15 +49,24 @@ namespace GameHost
 				{
 					i++;
 				}
+				else if (args[i] == "--data" && i + 1 < args.Length)
+				{
+					EngineHost.DataFolder = System.IO.Path.GetFullPath(args[++i]);
+				}
+				else if (args[i] == "--realtime")
+				{
+					ms_realTime = new Stopwatch();
+				}
 				else
 				{
-					Console.Error.WriteLine("Usage: Host [--frames N] < commands");
+					Console.Error.WriteLine("Usage: Host [--frames N] [--data DIR] [--realtime] < commands");
 					return 1;
 				}
 			}
 
 			EngineHost.SetScreenSize(ScreenWidth, ScreenHeight);
 			Scenes.RegisterAll();
+			ms_realTime?.Start();
 			EngineHost.Start();
 
 			string strLine;
@@ -77,6 +93,15 @@ namespace GameHost
 			{
 				EngineHost.RunFrame();
 				ms_nFrames++;
+				if (ms_realTime != null)
+				{
+					// Sleeps until the frames run so far have taken their frame time of wall time.
+					int nAhead = (int)(ms_nFrames * (double)EngineHost.FrameSeconds * 1000 - ms_realTime.ElapsedMilliseconds);
+					if (nAhead > 0)
+					{
+						Thread.Sleep(nAhead);
+					}
+				}
 			}
 		}
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: EngineHost, the part that a start program (and a test) drives. Not Unity's API.
 //
 // How to use it:
-//   EngineHost.DataFolder = folder;             // where Resources/ is read and PlayerPrefs.txt kept (default: AppContext.BaseDirectory)
+//   EngineHost.DataFolder = folder;             // the install's folder: PlayerPrefs.txt is kept there and SystemInfo's device id comes from it (default: AppContext.BaseDirectory)
 //   EngineHost.RegisterScene("Logo", 0, () => { /* create the scene's GameObjects and components, set their fields */ });
 //   EngineHost.Start();                         // loads scene 0 (or Start("Name")); its objects get Awake/OnEnable
 //   while (!EngineHost.HasQuit) { /* feed input */ EngineHost.RunFrame(); }
@@ -27,7 +27,7 @@ namespace UnityEngine
 		private static float s_fFrameSeconds = 1f / 30f;
 		private static RuntimePlatform s_ePlatform = RuntimePlatform.Android;
 
-		// The folder that holds Resources/ and the PlayerPrefs file.
+		// The install's folder: it holds the PlayerPrefs file, and two folders are two devices (SystemInfo.deviceUniqueIdentifier). Resources/ is read beside the program whatever the folder.
 		public static string DataFolder
 		{
 			get { return s_strDataFolder; }

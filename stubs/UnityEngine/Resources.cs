@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Resources, assets loaded by path from the Resources folder in EngineHost.DataFolder. Text and binary files load as a TextAsset ("Texts/Texts" finds Resources/Texts/Texts.txt, .bytes ...); nothing else is stored.
+// Stand-in for the Unity engine: Resources, assets loaded by path from the Resources folder beside the built program (AppContext.BaseDirectory), as a build holds them. Text and binary files load as a TextAsset ("Texts/Texts" finds Resources/Texts/Texts.txt, .bytes ...); nothing else is stored.
 using System;
 using System.IO;
 
@@ -15,7 +15,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			string basePath = Path.Combine(EngineHost.DataFolder, "Resources", path.Replace('/', Path.DirectorySeparatorChar));
+			string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('/', Path.DirectorySeparatorChar));
 			foreach (string extension in s_arrTextExtensions)
 			{
 				string filePath = basePath + extension;

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: SystemInfo, facts about the device.
+// Stand-in for the Unity engine: SystemInfo, facts about the device. The device is the install: its id belongs to EngineHost.DataFolder, so two data folders are two devices.
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -8,16 +9,25 @@ namespace UnityEngine
 	public class SystemInfo
 	{
 		private static string s_strDeviceUniqueIdentifier;
+		private static string s_strDeviceFolder;
 
-		// A stable id of this machine: the SHA-1 of its name, in hex.
+		// A stable id of this install, in hex: the SHA-1 of the machine's name for the folder beside the program (the default),
+		// of the machine's name, a newline and the folder's full path for any other data folder.
 		public static string deviceUniqueIdentifier
 		{
 			get
 			{
-				if (s_strDeviceUniqueIdentifier == null)
+				string strFolder = Path.TrimEndingDirectorySeparator(Path.GetFullPath(EngineHost.DataFolder));
+				if (s_strDeviceFolder != strFolder)
 				{
-					byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName));
+					string strSource = Environment.MachineName;
+					if (strFolder != Path.TrimEndingDirectorySeparator(Path.GetFullPath(AppContext.BaseDirectory)))
+					{
+						strSource += "\n" + strFolder;
+					}
+					byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(strSource));
 					s_strDeviceUniqueIdentifier = Convert.ToHexString(hash).ToLowerInvariant();
+					s_strDeviceFolder = strFolder;
 				}
 				return s_strDeviceUniqueIdentifier;
 			}
