@@ -96,18 +96,12 @@ public class SaveGameTests
 	}
 
 	/// <summary>
-	/// A new folder for PlayerPrefs, with a copy of the Resources that are built beside the tests.
+	/// A new folder for PlayerPrefs: an install of its own (the Resources are read beside the tests).
 	/// </summary>
 	internal static string CreateDataFolder(string strName)
 	{
 		string strFolder = Path.Combine(Path.GetTempPath(), strName + "-" + Guid.NewGuid().ToString("N"));
-		string strResources = Path.Combine(AppContext.BaseDirectory, "Resources");
-		foreach (string strFile in Directory.GetFiles(strResources, "*", SearchOption.AllDirectories))
-		{
-			string strCopy = Path.Combine(strFolder, "Resources", Path.GetRelativePath(strResources, strFile));
-			Directory.CreateDirectory(Path.GetDirectoryName(strCopy));
-			File.Copy(strFile, strCopy);
-		}
+		Directory.CreateDirectory(strFolder);
 		return strFolder;
 	}
 }
