@@ -17,22 +17,11 @@ namespace UnityEngine
 			Debug.Log("AndroidJavaObject " + m_strName + "." + methodName + "(" + string.Join(", ", args) + "): no Java side");
 			if (methodName == "Pay")
 			{
-				SendToAll("OnBillingResult", (args.Length > 0 ? args[0] : "") + "|0");
+				Engine.SendToAwake("OnBillingResult", (args.Length > 0 ? args[0] : "") + "|0");
 			}
 			else if (methodName == "CallExit")
 			{
-				SendToAll("ExitForDianXin", "");
-			}
-		}
-
-		private static void SendToAll(string methodName, string value)
-		{
-			foreach (GameObject gameObject in Engine.AllGameObjects().ToArray())
-			{
-				foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
-				{
-					Messages.SendWithValue(behaviour, methodName, value);
-				}
+				Engine.SendToAwake("ExitForDianXin", "");
 			}
 		}
 
