@@ -127,7 +127,7 @@ public class AchievementsNavigation
     /// </summary>
     public bool IsCloseToDots ( FixedVector2 vTap )
     {
-        FixedPoint fSpacing = Global.Consts.Shop.NavigationDotSpacing * Stage.FixX;
+        FixedPoint fSpacing = Global.Consts.Shop.NavigationDotSpacing * Stage.FixNoStretch;
         FixedPoint fWidth = 2.5f * fSpacing;
         FixedPoint fHeight = 0.5f * fSpacing;
         
