@@ -94,10 +94,10 @@ public class AchievementsPanel : Panel
 		{
 			for (int j = 0; j < 2; ++j)
 			{
-				// Returning here also skips the navigation update below when the group has fewer
-				// than ten achievements.
+				// Breaking here stops filling the grid when the group has fewer than ten
+				// achievements; the navigation update below still runs.
 				if (nCurAchievementIndex >= achievements.Count)
-					return;
+					break;
 
 				FixedVector2 vCenter = vStartOfTable + new FixedVector2(j*fAchievementHorizontalStep, i*fAchievementVerticalStep);
 
