@@ -97,14 +97,14 @@ public class Balistics
         m_vHorizontalVector = new FixedVector3(vTargetPos.x, vTargetPos.y, (FixedPoint)0) - new FixedVector3(m_vLaunchPos.x, m_vLaunchPos.y, (FixedPoint)0);
         FixedPoint distance = m_vHorizontalVector.Magnitude();
         m_fProjectileFlyTime = distance / m_fHorizontalSpeed;
-        m_fVerticalSpeed = ((Global.Consts.Battle.Physics.GravityForProjectiles * m_fProjectileFlyTime) * (FixedPoint)0.5f) - ((m_vLaunchPos.z - vTargetPos.z) / m_fProjectileFlyTime);
+        m_fVerticalSpeed = m_fProjectileFlyTime > (FixedPoint)0 ? ((Global.Consts.Battle.Physics.GravityForProjectiles * m_fProjectileFlyTime) * (FixedPoint)0.5f) - ((m_vLaunchPos.z - vTargetPos.z) / m_fProjectileFlyTime) : (FixedPoint)0;
         m_fTotalTime = m_fProjectileFlyTime + ((Global.Consts.Battle.Particles.ProjectilesTail.TailSecondDist + (Global.Consts.Battle.Particles.ProjectilesTail.TailNextQuadsLen * (FixedPoint)Global.Consts.Battle.Particles.ProjectilesTail.Quads)) / m_fHorizontalSpeed);
     }
 
     public void Update(FixedPoint fDeltaTime)
     {
         m_fTime += fDeltaTime;
-        m_phase.Value = MathFixed.Clamp01(m_fTime / m_fProjectileFlyTime);
+        m_phase.Value = m_fProjectileFlyTime > (FixedPoint)0 ? MathFixed.Clamp01(m_fTime / m_fProjectileFlyTime) : (FixedPoint)1;
         m_vPosition = GetPositionAtValue(m_phase.Value);
         if (!m_phase.IsAtMax())
         {
