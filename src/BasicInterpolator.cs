@@ -49,10 +49,10 @@ public class BasicInterpolator
 		{
 			if (step.m_fPhaseValue >= fCurrentValue)
 			{
-				// Two steps at the same phase give a zero divider here.
+				// A zero divider (no span since the previous step) takes the step's value outright.
 				FixedPoint fDivider = step.m_fPhaseValue - fPrevPhaseValue;
 				FixedPoint fDividend = fCurrentValue - fPrevPhaseValue;
-				FixedPoint fLerp	= fDividend / fDivider;
+				FixedPoint fLerp	= (fDivider != 0) ? fDividend / fDivider : (FixedPoint)1;
 				FixedPoint fMult = step.m_fMult;
 
 				// Non-negative mult eases out: 1-(1-t)^(1+m); with m = 1 and t = 0.5, 0.75.
