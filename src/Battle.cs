@@ -4337,7 +4337,7 @@ public class Battle : Stage
 
 			int nHashA = Global.Math.GetPositionXYHashCode( vecA );
 			int nHashB = Global.Math.GetPositionXYHashCode( vecB );
-			int nOrder = nHashA - nHashB;
+			int nOrder = nHashA.CompareTo( nHashB );
 
 			return nOrder;
 		} );
