@@ -936,7 +936,7 @@ public class BattleGUI
 		if (m_panelManager.GetHiddenPanelsCount() == 0)
 		{
 			m_panelManager.PushCurrentPanelByItself();
-			if (m_battle.GameState == EGameState.Paused)
+			if (m_battle.GameState == EGameState.Paused && !m_bTopGuiCanBeVisible)
 			{
 				m_battle.ResumeGame();
 				m_bTopGuiCanBeVisible = true;
