@@ -114,6 +114,7 @@ public class CameraSoul : Soul
 			// The offset is fixed at call time; if the entity moves afterwards the camera ends
 			// where it used to be.
 			m_vMoveOverTime = MoveRequiredToLookAt(entity.Position);
+			m_bBendMovement = false;
 			m_movePhase.Value = Phase.MIN;
 		}
 	}
@@ -158,6 +159,7 @@ public class CameraSoul : Soul
 		{
 			m_fMoveOverTime = fOverTime;
 			m_vMoveOverTime = MoveRequiredToLookAt(vPos);
+			m_bBendMovement = false;
 			m_movePhase.Value = Phase.MIN;
 		}
 	}
