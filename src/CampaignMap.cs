@@ -1870,9 +1870,9 @@ public class CampaignMap : Stage
 
                 m_infoPrompUp1 = new InfoText(Game.World, m_commonElements.FontSmall, Game.SharedState.Side, 0.9f);
                 m_infoPrompUp1.Allignment = InfoText.EAlignment.Center;
-                if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp1.SetText(new Vector2(350 * (int)FixNoStretch, 100 * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ClickToUpDataPanel"));
-                else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp1.SetText(new Vector2(350 * (int)FixNoStretch, 100 * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ClickToUpDataPanel"));
-                else m_infoPrompUp1.SetText(new Vector2(350 * (int)FixNoStretch, 100 * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ClickToUpDataPanel"));
+                if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp1.SetText(new Vector2(350 * (float)FixNoStretch, 100 * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ClickToUpDataPanel"));
+                else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp1.SetText(new Vector2(350 * (float)FixNoStretch, 100 * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ClickToUpDataPanel"));
+                else m_infoPrompUp1.SetText(new Vector2(350 * (float)FixNoStretch, 100 * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ClickToUpDataPanel"));
                 m_infoPrompUp1.SetDepth(41);
                 m_infoPrompUp1.SetColour(Global.Consts.UI.FontColour.OrderDiamondsCurrency);
                 m_infoPrompUp1.OverallScale = 1.2f;
@@ -1908,9 +1908,9 @@ public class CampaignMap : Stage
 
                 m_infoPrompUp2 = new InfoText(Game.World, m_commonElements.FontSmall, Game.SharedState.Side, 0.9f);
                 m_infoPrompUp2.Allignment = InfoText.EAlignment.Center;
-                if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp2.SetText(new Vector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.65f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("UpPowerData"));
-                else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp2.SetText(new Vector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.6f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("UpPowerData"));
-                else m_infoPrompUp2.SetText(new Vector2(512 * (int)FixNoStretch, 499.19998f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("UpPowerData"));
+                if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp2.SetText(new Vector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.65f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("UpPowerData"));
+                else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp2.SetText(new Vector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.6f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("UpPowerData"));
+                else m_infoPrompUp2.SetText(new Vector2(512 * (float)FixNoStretch, 499.19998f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("UpPowerData"));
                 m_infoPrompUp2.SetDepth(41);
                 m_infoPrompUp2.SetColour(Global.Consts.UI.FontColour.OrderDiamondsCurrency);
                 m_infoPrompUp2.OverallScale = 1.2f;
@@ -1964,9 +1964,9 @@ public class CampaignMap : Stage
 
             m_infoPrompUp4 = new InfoText(Game.World, m_commonElements.FontSmall, Game.SharedState.Side, 0.9f);
             m_infoPrompUp4.Allignment = InfoText.EAlignment.Center;
-            if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp4.SetText(new Vector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.6f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ScrollToLeftAndRight"));
-            else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp4.SetText(new Vector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.6f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ScrollToLeftAndRight"));
-            else m_infoPrompUp4.SetText(new Vector2(512 * (int)FixNoStretch, 460.80002f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ScrollToLeftAndRight"));
+            if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp4.SetText(new Vector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.6f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ScrollToLeftAndRight"));
+            else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp4.SetText(new Vector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.6f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ScrollToLeftAndRight"));
+            else m_infoPrompUp4.SetText(new Vector2(512 * (float)FixNoStretch, 460.80002f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("ScrollToLeftAndRight"));
             m_infoPrompUp4.SetDepth(41);
             m_infoPrompUp4.SetColour(Color.black);
             m_infoPrompUp4.OverallScale = 1.2f;
@@ -1977,17 +1977,17 @@ public class CampaignMap : Stage
             m_infoPrompUpPic.Texture = m_tutorialElements.m_texTextBoxes[1];
             m_infoPrompUpPic.ResizeToTextureFixNoStretch();
             m_infoPrompUpPic.Depth = 40;
-            if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUpPic.CenterPos = new FixedVector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.59f * (int)FixNoStretch);
-            else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUpPic.CenterPos = new FixedVector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.59f * (int)FixNoStretch);
-            else m_infoPrompUpPic.CenterPos = new FixedVector2(512 * (int)FixNoStretch, 453.12f * (int)FixNoStretch);
+            if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUpPic.CenterPos = new FixedVector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.59f * (float)FixNoStretch);
+            else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUpPic.CenterPos = new FixedVector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.59f * (float)FixNoStretch);
+            else m_infoPrompUpPic.CenterPos = new FixedVector2(512 * (float)FixNoStretch, 453.12f * (float)FixNoStretch);
             m_infoPrompUpPic.Width *= 2.4f;
             m_infoPrompUpPic.Alpha = 0f;
 
             m_infoPrompUp3 = new InfoText(Game.World, m_commonElements.FontSmall, Game.SharedState.Side, 0.9f);
             m_infoPrompUp3.Allignment = InfoText.EAlignment.Center;
-            if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp3.SetText(new Vector2(Screen.width / 2 * (int)FixNoStretch, Screen.height * 0.85f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("PayGoldForUpdateData"));
-            else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp3.SetText(new Vector2(Screen.width * 0.45f * (int)FixNoStretch, Screen.height * 0.82f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("PayGoldForUpdateData"));
-            else m_infoPrompUp3.SetText(new Vector2(460.8f * (int)FixNoStretch, 610.56f * (int)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("PayGoldForUpdateData"));
+            if (m_screenStyle == SCREENSTYLE.SCREEN_640_1136) m_infoPrompUp3.SetText(new Vector2(Screen.width / 2 * (float)FixNoStretch, Screen.height * 0.85f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("PayGoldForUpdateData"));
+            else if (m_screenStyle == SCREENSTYLE.SCREEN_640_960) m_infoPrompUp3.SetText(new Vector2(Screen.width * 0.45f * (float)FixNoStretch, Screen.height * 0.82f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("PayGoldForUpdateData"));
+            else m_infoPrompUp3.SetText(new Vector2(460.8f * (float)FixNoStretch, 610.56f * (float)FixNoStretch), new FixedVector2(1024 * FixNoStretch, 1024 * FixNoStretch), Game.SharedState.Texts.GetText("PayGoldForUpdateData"));
             m_infoPrompUp3.SetDepth(41);
             m_infoPrompUp3.SetColour(Global.Consts.UI.FontColour.OrderDiamondsCurrency);
             m_infoPrompUp3.OverallScale = 1.2f;
