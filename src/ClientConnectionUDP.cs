@@ -40,6 +40,7 @@ public class ClientConnectionUDP : ConnectionUDP
     // Check if task is completed or timeout waiting.
     if (bReadDataPresent)
     {
+      IAsyncResult finishedAsyncResult = m_listenerAsyncResult;
       try
       {
         IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
@@ -63,7 +64,12 @@ public class ClientConnectionUDP : ConnectionUDP
       {
         // Any failure drops just this datagram; the caller keeps polling.
         if (Global.Consts.DetailedLogs) { Global.LogExceptionInfo(e, "Critical UDP connection exception"); }
-        // Do nothing!
+        // If the receive that failed was not yet replaced, a new one is started.
+        if (m_listenerAsyncResult == finishedAsyncResult)
+        {
+          try { m_listenerAsyncResult = m_udpClient.BeginReceive(null, null); }
+          catch (Exception) { }
+        }
       }
     }
   }
