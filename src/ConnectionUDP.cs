@@ -202,7 +202,7 @@ public class ConnectionUDP : Connection {
 	}
 
 	override public void WriteLine( string strLine ) {
-		MessageUDP dataMessage = new MessageUDP( m_strUniqueClientID, m_nNextMessageSendID++, strLine );
+		MessageUDP dataMessage = new MessageUDP( m_strUniqueClientID, Interlocked.Increment( ref m_nNextMessageSendID ) - 1, strLine );
 		SendUDPMessageNow( dataMessage );
 		lock ( m_lockSentUnconfirmedMessages ) {
 			m_allSentUnconfirmedMessages.Add( dataMessage.MessageNumber, dataMessage );
