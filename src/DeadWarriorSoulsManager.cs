@@ -105,10 +105,18 @@ public class DeadWarriorSoulsManager
 	{
 		if (m_soulsForResurrect.ContainsKey(building))
 		{
+			RemoveSoulFromLists(m_soulsForResurrect[building]);
 			m_soulsForResurrect.Remove(building);
 		}
 
-		// Only the soul list is filtered; strength and type counts are left as they were.
+		// The soul list is filtered and the strength and type counts are reduced to match.
+		foreach (DeadWarriorSoul deadSoul in m_allSouls)
+		{
+			if (deadSoul.WarriorData.Home == building)
+			{
+				RemoveSoulFromLists(deadSoul);
+			}
+		}
 		m_allSouls.RemoveAll((soul) => soul.WarriorData.Home == building);
 	}
 
