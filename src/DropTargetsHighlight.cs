@@ -291,6 +291,11 @@ public class DropTargetsHighlight
             bool bCanDropHere = false;
             bool bTooFarFromMainBuilding = false;
 
+            if (marketplaceItem == null)
+            {
+                return;
+            }
+
             switch (marketplaceItem.ItemType)
             {
                 case EMarketplaceItemType.Spell:
