@@ -352,7 +352,7 @@ public abstract class Entity2D : Entity
 		else
 		{
 			// If the screen is WIDER that 1280x768 we need to cut it horizontally
-			FixedPoint halfDiff = (realAspectRatio - maxAspectRatio) * (FixedPoint)0.5f / maxAspectRatio;
+			FixedPoint halfDiff = (realAspectRatio - maxAspectRatio) * (FixedPoint)0.5f / maxAspectRatio * (FixedPoint)Stage.ScreenHeight;
 			fTop -= halfDiff;
 			fBottom += halfDiff;
 		}
