@@ -64,6 +64,7 @@ public class FlyingResourcesText {
         m_phase.Value = Phase.MIN;
 
         m_vPositionFrom = vPosition;
+        m_is2D = false;
         // The label rises along the third axis by FlyHeight over the whole animation.
         m_vPositionTo = vPosition + new FixedVector3(FixedPoint.Zero, FixedPoint.Zero, Global.Consts.UI.FlyingResourcesText.FlyHeight);
         m_nTextScaleMax = (FixedPoint)0.5f;
@@ -85,6 +86,7 @@ public class FlyingResourcesText {
         m_phase.Value = Phase.MIN;
 
         m_vPositionFrom = vPosition;
+        m_is2D = false;
         m_vPositionTo = vPosition + new FixedVector3(FixedPoint.Zero, FixedPoint.Zero, Global.Consts.UI.FlyingResourcesText.FlyHeight);
 
         string a = nQuantity.ToString();
@@ -169,8 +171,9 @@ public class FlyingResourcesText {
     public void Setup(FixedVector2 vPosition, EBattleResource eResource, int nQuantity, bool is2D)
     {
         m_is2D = is2D;
-        // The phase is not reset here, so a reused instance that finished at max stays at max
-        // until something resets it.
+        // The phase must restart at its minimum, since a pooled instance left at max makes Update
+        // return at once.
+        m_phase.Value = Phase.MIN;
         Setup2DPos(vPosition, nQuantity);
         // Assigned after Setup2DPos, which does not read the start point itself.
         m_vPosition2DFrom = vPosition;
@@ -312,12 +315,14 @@ public class FlyingResourcesText {
             m_resourceIcon.Scale = nScale * nScale * (FixedPoint)0.6f;
         }
 
-        UpdatePosition();
-
-        // For 2D labels this runs after the world-space placement and overrides it.
+        // 2D labels use screen coordinates directly instead of the world-space placement.
         if (m_is2D)
         {
             UpdatePosition2D(); 
+        }
+        else
+        {
+            UpdatePosition();
         }
 
         // Checked after the increment so the last frame is still drawn before the instance is
