@@ -59,9 +59,9 @@ public class GeographicalScoringData
         // index past the end throw.
         string[] strPairs = strSerializedData.Split(new string[] { "|" }, System.StringSplitOptions.RemoveEmptyEntries);
         
-        // Array size comes from the character length, not the pair count, so trailing slots stay
-        // null and zero; e.g. "A|3|B|5" is 7 characters, giving 3 slots for 2 pairs.
-        int nCountryCount = strSerializedData.Length / 2;
+        // Array size comes from the pair count, so each slot holds one name and its score;
+        // e.g. "A|3|B|5" splits into 4 parts, giving 2 slots for 2 pairs.
+        int nCountryCount = strPairs.Length / 2;
         strCountriesOrCities = new string[nCountryCount];
         nScores = new int[nCountryCount];
 
