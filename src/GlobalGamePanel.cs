@@ -291,8 +291,8 @@ public class GlobalGamePanel : Panel
     
 
     /// <summary>
-    /// Fixed set of five rows reused each frame; rows show the first five names, not a window that
-    /// scrolls with the offset.
+    /// Fixed set of five rows reused each frame; rows show a window of five names that scrolls
+    /// with the offset.
     /// </summary>
     private class NameWithScoreListBox
     {
@@ -317,6 +317,18 @@ public class GlobalGamePanel : Panel
 
         public event Action<string> NameSelected;
 
+        private bool IsStylusWithinAnyElement()
+        {
+            foreach (NameWithScore visibleNameWithScore in m_visibleNamesWithScores)
+            {
+                if (visibleNameWithScore.IsPointWithinArea((int)m_stylus.PosX, (int)m_stylus.PosY))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         private NameWithScore[] CreateVisibleCountriesWithScores(Game game, CommonElements commonElements, int nDepth, string strNameTextPattern)
         {
             NameWithScore[] visibleCountriesWithScores = new NameWithScore[VisibleElementCount];
@@ -337,17 +349,20 @@ public class GlobalGamePanel : Panel
 
         public void Update(FixedVector2 centerPos, string[] strAllNames, int[] nAllScores, string strSelectedElement)
         {
-            // First frame of a press only marks scrolling; the drag delta is taken from the next
-            // frame on, once the previous position is valid.
+            // First frame of a press only marks scrolling, and only when it lands on a row of this
+            // list; the drag delta is taken from the next frame on, once the previous position is valid.
             if (m_stylus.IsDown && !m_bStylusWasDown)
             {
-                m_bScollingInProgress = true;
+                m_bScollingInProgress = IsStylusWithinAnyElement();
             }
-            else if (m_stylus.IsDown)
+            else if (m_stylus.IsDown && m_bScollingInProgress)
             {
                 FixedPoint fStylusYOffsetDelta = m_stylus.PosY - m_fPreviousStylusPos.y;
-                // Offset accumulates with no bound, so dragging can move rows any distance.
+                // Offset is kept between the list top and the point where the last name is in the last row.
                 m_fOffsetFromTop += fStylusYOffsetDelta;
+                int nMinOffset = -Math.Max(0, strAllNames.Length - VisibleElementCount) * ElementHeight;
+                if (m_fOffsetFromTop.ToFloat() > 0) m_fOffsetFromTop = 0;
+                else if (m_fOffsetFromTop.ToFloat() < nMinOffset) m_fOffsetFromTop = nMinOffset;
 
 
             }
@@ -357,19 +372,30 @@ public class GlobalGamePanel : Panel
             }
 
 
+            int nFirstIndex = (int)(-m_fOffsetFromTop.ToFloat() / ElementHeight);
             for (int i = 0; i < m_visibleNamesWithScores.Length; i++)
             {
                 NameWithScore nameWithScore = m_visibleNamesWithScores[i];
+                int nIndex = nFirstIndex + i;
+                if (nIndex >= strAllNames.Length || nIndex >= nAllScores.Length)
+                {
+                    nameWithScore.Alpha = 0;
+                    continue;
+                }
 
                 // Rows are 30 units apart, starting at the accumulated drag offset.
-                FixedVector2 vElementPos = centerPos + new FixedVector2(0, m_fOffsetFromTop.ToFloat() + ElementHeight * i);
-                // Indexes the first five entries directly, so arrays shorter than five throw; the
-                // displayed rank is the row number plus one.
-                nameWithScore.Update(vElementPos, strAllNames[i], nAllScores[i], i + 1);
+                FixedVector2 vElementPos = centerPos + new FixedVector2(0, m_fOffsetFromTop.ToFloat() + ElementHeight * nIndex);
+                // The displayed rank is the name's index plus one.
+                nameWithScore.Update(vElementPos, strAllNames[nIndex], nAllScores[nIndex], nIndex + 1);
+
+                if (m_stylus.IsDown && !m_bStylusWasDown && NameSelected != null && nameWithScore.IsPointWithinArea((int)m_stylus.PosX, (int)m_stylus.PosY))
+                {
+                    NameSelected(strAllNames[nIndex]);
+                }
 
                 // Rows other than the selected name are drawn at half alpha; with null selection
                 // every row is dimmed.
-                if (strAllNames[i] != strSelectedElement)
+                if (strAllNames[nIndex] != strSelectedElement)
                 {
                     nameWithScore.Alpha = nameWithScore.Alpha * 0.5f;
                 }
