@@ -349,7 +349,7 @@ public class InGameCurrencyBoxes {
             UpdateTrippleOffers(fDeltaTime, false);
         }
         else {
-            ButtonsEnabled = true;
+            ButtonsEnabled = m_bVisible;
 
             m_btnDiamondPlus.SetAlphaForAllStates( 1 );
             m_btnGoldPlus.SetAlphaForAllStates( 1 );
