@@ -71,8 +71,8 @@ public class InfoText
 	{
 		get{ return m_fOverallScale; }
 		set{ 
-			// The rows are repositioned only on an actual change. This needs SetText to have run
-			// first, because the rows array is null before then.
+			// The rows are repositioned only on an actual change. Before SetText there are no rows
+			// yet, so the value is only stored and applied when they are created.
 			if(m_fOverallScale != value){
 				m_fOverallScale = value;
 				UpdatePositionAndScale();
@@ -102,8 +102,8 @@ public class InfoText
     {
         get{	return m_vCenterPos;	}
         set{
-			// Assigning the position before SetText has created rows would dereference a null rows
-			// array.
+			// Assigning the position before SetText has created rows only stores it for SetText to
+			// use.
 			if(m_vCenterPos.x != value.x || m_vCenterPos.y != value.y){
             	m_vCenterPos = value;
 				UpdatePositionAndScale();
@@ -231,6 +231,7 @@ public class InfoText
     public void SetDepth(int nDepth)
     {
         m_nDepth = nDepth;
+        if (m_textRows == null) return;
 
         foreach (Text text in m_textRows)
         {
@@ -244,6 +245,7 @@ public class InfoText
 	public void SetRotation(FixedPoint fRotation)
     {
         m_fRotation = fRotation;
+        if (m_textRows == null) return;
 
         foreach (Text text in m_textRows)
         {
@@ -259,6 +261,7 @@ public class InfoText
         // Rows are drawn at 70% of the combined scale. This differs from the scale SetText first
         // assigns, so the position update sets the final scale.
         FixedPoint fSmallScale = m_fOverallScale * m_fFontScale * 0.7f;
+        if (m_textRows == null) return;
         for (int a = 0; a < m_textRows.Length; a++)
         {
             Text text = m_textRows[a];
@@ -291,6 +294,7 @@ public class InfoText
     public void SetAlpha(FixedPoint fAlpha)
     {
         m_fAlpha = fAlpha;
+        if (m_textRows == null) return;
 
         foreach (Text text in m_textRows)
         {
@@ -304,6 +308,7 @@ public class InfoText
 	public void SetColour(Color colour)
 	{
 		m_Colour = colour;
+		if(m_textRows == null) return;
 		
 		foreach(Text text in m_textRows)
 		{
