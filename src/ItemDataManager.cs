@@ -994,8 +994,8 @@ public class ItemDataManager
         // The one-argument overload always creates a level 1 warrior with no experience.
         data.Level = 1;
         data.ExperienceNow = 0;
-        data.ExperienceMax = GetWarriorLevelUpExperience(eWarrior, data.Level);
-        // This overload asks for experience at level 1 but health at level 0, matching Level - 1.
+        data.ExperienceMax = GetWarriorLevelUpExperience(eWarrior, data.Level - 1);
+        // This overload asks for both experience and health at level 0, matching Level - 1.
         data.HealthMax = GetWarriorHealth(eWarrior, data.Level - 1);
         data.HealthNow = data.HealthMax;
         data.Home = home;
