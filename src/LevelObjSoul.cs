@@ -1070,6 +1070,10 @@ public class LevelObjSoul : ModelSoul
             {
                 fConstructionSpeed *= Game.SharedState.ItemManager.GetEnchantmentEffect( EEnchantment.Overwork, Global.Consts.Battle.Enchantments.Effect.OverworkConstructionSpeedMult );
                 TakeDamageFromOverwork( fDeltaTime );
+                if ( m_eLevelObjState != ELevelObjState.Building )
+                {
+                    break;
+                }
             }
 
             // The phase runs from 0 to 1 over BuildTime. Enchantments speed it up, and Overwork
