@@ -54,9 +54,9 @@ public class LockedEntitiesManager
 			FixedPoint fMasterScaleChange = m_masterEntity.Scale - m_fOriginalMasterScale;
 
 			// The slave keeps its original centre, is moved by the same amount as the master, and
-			// gets an extra shift from its offset to the master multiplied by how much the
-			// master's scale has changed.
-			m_slaveEntity.CenterPos = m_vOriginalSlavePos + vMasterChange + (m_vOriginalSlavePos - m_vOriginalMasterPos) * fMasterScaleChange;
+			// gets an extra shift from its offset to the master multiplied by the master's scale
+			// change relative to its scale at lock time.
+			m_slaveEntity.CenterPos = m_vOriginalSlavePos + vMasterChange + (m_vOriginalSlavePos - m_vOriginalMasterPos) * (fMasterScaleChange / m_fOriginalMasterScale);
 			// The slave's scale follows the master's proportionally. For example, master 1 to 2
 			// and slave 0.5 gives a slave scale of 1.
 			m_slaveEntity.Scale = m_fOriginalSlaveScale * fMasterScaleRate;
