@@ -210,7 +210,7 @@ public class Overlay
             vPos = new FixedVector2(vPos.x*Stage.FixX, vPos.y*Stage.FixY);
          }
 
-         m_texTutorialOverlays[i] = new FastTexture(CreateOverlay(texTutorialHighlights[i], vPos, bWidthOriented, colOverlay), 1.0f);
+         m_texTutorialOverlays[i] = new FastTexture(CreateOverlay(texTutorialHighlights[i], vPos, !bWidthOriented, colOverlay), 1.0f);
       }
    }
 
