@@ -146,9 +146,9 @@ public class Powerup
 
         m_textNowPrice = powerupsPanel.World.Texts.Create();
         m_textNowPrice.Font = commonElements.FontSmall;
-        // This starts from the full cost, not the floored m_nCostGold, so the label shows the base
-        // price until the first drop in Update rewrites it.
-        m_textNowPrice.Value = nCostGold.ToString();
+        // This starts from the floored m_nCostGold, so the label shows the current price until the
+        // first drop in Update rewrites it.
+        m_textNowPrice.Value = m_nCostGold.ToString();
         m_textNowPrice.Scale = Global.Consts.Campaign.PowerupsPanel.GoldTextScale;
         m_textNowPrice.Colour = Global.Consts.UI.FontColour.OrderGoldCurrency;
         m_textNowPrice.ResizeToFitTextFixNoStretch();
