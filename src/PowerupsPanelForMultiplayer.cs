@@ -117,7 +117,7 @@ public class PowerupsPanelForMultiplayer : PowerupsPanel {
 
 			// connecting
 			bool bServerInfoIsReceived = ( serverInfo != null );
-			UpdatePlayButtonsAvailability( bServerInfoIsReceived );
+			UpdatePlayButtonsAvailability( bServerInfoIsReceived && !m_bForceRepairSelect );
 			m_textConnecting.Alpha = bServerInfoIsReceived ? 0.0f : 1.0f;
 
 			// average waiting time
