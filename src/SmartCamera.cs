@@ -91,8 +91,8 @@ public class SmartCamera : Entity3D
         }
         else if (fDistanceToLookAt < Global.Consts.Battle.Camera.GUINearFadeEnd)
         {
-            m_fGUIAlphaMult = MathFixed.InverseLerp(Global.Consts.Battle.Camera.GUINearFadeEnd,
-                Global.Consts.Battle.Camera.GUINearFadeStart, fDistanceToLookAt);
+            m_fGUIAlphaMult = MathFixed.InverseLerp(Global.Consts.Battle.Camera.GUINearFadeStart,
+                Global.Consts.Battle.Camera.GUINearFadeEnd, fDistanceToLookAt);
         }
         if(m_bForceDimGUI)
         {
