@@ -146,6 +146,10 @@ public class SpellGlowManager
     }
     public void RemoveGlow(WarriorModel warrior)
     {
+        if (NotReady())
+        {
+            return;
+        }
         // Each RemoveGlow must match an earlier AddGlow; the glow disappears only when the count
         // reaches zero.
         SpellGlowData spellGlowData = m_allSpellGlowsDictionary[warrior];
