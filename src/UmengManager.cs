@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class UmengManager : MonoBehaviour
 {
-    bool isPause = true;
+    bool isPause = false;
 
     void Awake()
     {
