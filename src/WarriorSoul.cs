@@ -610,12 +610,11 @@ public class WarriorSoul : ModelSoul
 
                 WarriorSoul obstacleWarrior = obstacleModel.Soul;
                 FixedPoint fObsMass = obstacleModel.Mass;
-                FixedPoint fWarMass = obstacleWarrior.Model.Mass;
+                FixedPoint fWarMass = Model.Mass;
 
                 // The blend weight goes from 0.5 toward 0.05 as the obstacle's share of the total
-                // mass grows. Both masses are read from the obstacle model, since obstacleWarrior
-                // is the obstacle's own soul, so the weight is always 0.5 and the blend factor
-                // about 0.275.
+                // mass grows. This warrior's mass is read from its own model and the obstacle's
+                // mass from the obstacle model.
                 FixedPoint fWeight = fObsMass / (fWarMass + fObsMass);
                 FixedPoint fNormalCollisionWeight = MathFixed.Lerp((FixedPoint)0.5f, (FixedPoint)0.05f, fWeight);
 
@@ -2280,7 +2279,7 @@ public class WarriorSoul : ModelSoul
 
         FixedPoint fSearchDistSqr = fSearchDist * fSearchDist;
 
-        FixedPoint fMinDist = fSearchDistSqr;
+        FixedPoint fMinDist = fSearchDist;
         WarriorModel search = null;
         bool bPrioritySpecialTarget = false;
 
