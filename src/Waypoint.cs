@@ -7,6 +7,7 @@ class WayQueue
 {
     private Waypoint[] m_WayQueue;
     private uint m_NextPosition;
+    private uint m_ReadPosition;
     private bool m_Finalised;
 
     public WayQueue()
@@ -41,13 +42,18 @@ class WayQueue
     public void Clear()
     {
         m_NextPosition = 0;
+        m_ReadPosition = 0;
         m_Finalised = false;
     }
 
     public Waypoint Dequeue()
     {
-        // Reads the slot at the write position and does not move it.
-        return m_WayQueue[ m_NextPosition ];
+        // Returns the oldest unread waypoint, or null when all written waypoints have been read.
+        if ( m_ReadPosition >= m_NextPosition )
+        {
+            return null;
+        }
+        return m_WayQueue[ m_ReadPosition++ ];
     }
 }
 
