@@ -687,7 +687,7 @@ public class WorldLevelObjManager
         LevelObjModel nearestLevelObj = null;
         LevelObjModel nearestLevelObj2 = null;
         
-        // With two or more buildings the result is the mean of the position and the two nearest
+        // With two or more buildings the result is the mean of the position and up to two nearest
         // other buildings. A building at exactly vPosition is skipped.
         if (List(eSide).Count > 1)
         {
@@ -716,10 +716,16 @@ public class WorldLevelObjManager
                         nearestLevelObj2 = nearestLevelObj;
                         nearestLevelObj = levelObj;
                     }
+                    else if (Global.Math.IsPos1CloserToTargetPos(levelObj.Position, nearestLevelObj2.Position, vPosition))
+                    {
+                        nearestLevelObj2 = levelObj;
+                    }
                 }
 	        }
 
             //Final Position
+            if (nearestLevelObj2 == null)
+                return nearestLevelObj == null ? vPosition : (vPosition + nearestLevelObj.Position) / (FixedPoint)2;
             return (vPosition + nearestLevelObj.Position + nearestLevelObj2.Position) / (FixedPoint)3;
         }
         else
