@@ -50,9 +50,9 @@ public class WorldCoordinates
 		FixedPoint centralAngle = 2 * MathFixed.Atan2(MathFixed.Sqrt(haversine), MathFixed.Sqrt(1 - haversine));
 		FixedPoint distanceInKilometers = EarthRadiusInKilometers * centralAngle;
 
-		// The value returned is in kilometres despite the method name; one degree of latitude
-		// gives about 111.2.
-		return distanceInKilometers;
+		// The value returned is in metres; one degree of latitude gives about 111200. FixedPoint
+		// holds at most about 524288, so any distance beyond about 524 km gives that largest value.
+		return MathFixed.Min(distanceInKilometers, FixedPoint.MaxValue / 1000) * 1000;
 	}
 
 	public override string ToString ()
