@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 public class MultiplayerTests
@@ -113,6 +116,43 @@ public class MultiplayerTests
 		Assert.True(sent.NeedsResending());
 		sent.DelayResending();
 		Assert.False(sent.NeedsResending());
+	}
+
+	[Fact]
+	public void ReceivingGoesOnAfterTheServersPortWasUnreachable()
+	{
+		// A port of this machine that nobody listens on yet.
+		UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+		IPEndPoint serverEndPoint = (IPEndPoint)probe.Client.LocalEndPoint;
+		probe.Close();
+
+		// As ActionServer connects; the first message meets the closed port, which the system answers.
+		UdpClient udpClient = new UdpClient();
+		udpClient.Connect(serverEndPoint);
+		ClientConnectionUDP connection = new ClientConnectionUDP("client4", udpClient, serverEndPoint);
+		connection.WriteLine("Pair|Order|Auto");
+		Assert.Equal(string.Empty, connection.BlockToReadLine(300));
+
+		// The server comes up on that port and answers.
+		using (UdpClient server = new UdpClient(serverEndPoint))
+		{
+			byte[] arrBytes = Encoding.ASCII.GetBytes(new MessageUDP("client4", 1, "Paired").GetFullEncodedMessage());
+			server.Send(arrBytes, arrBytes.Length, (IPEndPoint)udpClient.Client.LocalEndPoint);
+			// Read apart from the test, so that a read that never returns fails it instead of hanging it.
+			Task<string> read = Task.Run(() =>
+			{
+				string strLine = string.Empty;
+				for (int i = 0; i < 20 && strLine.Length == 0; i++)
+				{
+					strLine = connection.BlockToReadLine(100);
+				}
+				return strLine;
+			});
+			bool bReturned = read.Wait(5000);
+			connection.Disconnect();
+			Assert.True(bReturned);
+			Assert.Equal("Paired", read.Result);
+		}
 	}
 
 	[Fact]

@@ -244,6 +244,72 @@ public class StartTests : IDisposable
 		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
 	}
 
+	[Fact]
+	public void GoldConfirmedUnderThePauseMenuLeavesTheBattlePaused()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		SwitchSide();
+		Battle battle = StartFirstBattle();
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+
+		// The back key, once the battle runs, opens the pause menu; gold for earlier achievements
+		// comes in meanwhile.
+		RunFrames(30);
+		PressKey(KeyCode.Escape);
+		Assert.True(battle.BattleGUI.PauseMissionsPanel.Visible);
+		GetGame().AddPendingCurrencyNotification('G', 100);
+		Assert.True(RunUntil(() => battle.BattleGUI.MessageReward.Visible, 300));
+		RunFrames(30);
+		int nGold = GetGame().SharedState.PlayerGold.Get();
+		Entity2D confirm = battle.BattleGUI.MessageReward.BtnConfirm.Entity;
+		Tap((float)confirm.CenterPos.x, (float)confirm.CenterPos.y);
+
+		Assert.Equal(nGold + 100, GetGame().SharedState.PlayerGold.Get());
+		Assert.Equal(EGameState.Paused, battle.GameState);
+		Assert.True(battle.BattleGUI.PauseMissionsPanel.Visible);
+	}
+
+	[Fact]
+	public void ABuildingThatOverworkBringsDownWhileItIsBuiltStaysDown()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		SwitchSide();
+		Battle battle = StartFirstBattle();
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+
+		// A slaughterhouse on a free place of the player's side, overworked while it goes up.
+		LevelObjModel place = null;
+		foreach (LevelObjModel levelObj in battle.Game.World.LevelObjs.List(ESide.Chaos))
+		{
+			if (levelObj.LevelObj == ELevelObj.BuildingPlace) place = levelObj;
+		}
+		Assert.True(battle.TryBuild(battle.GetLevelObjPrefab(ELevelObj.Slaughterhouse), place));
+		LevelObjModel building = null;
+		foreach (LevelObjModel levelObj in battle.Game.World.LevelObjs.List(ESide.Chaos))
+		{
+			if (levelObj.LevelObj == ELevelObj.Slaughterhouse) building = levelObj;
+		}
+		RunFrames(5);
+		building.Soul.ApplyEnchantment(EEnchantment.Overwork);
+
+		// Its health kept below a frame's overwork damage until that damage brings it down.
+		for (int i = 0; i < 100 && building.Soul.LevelObjState == ELevelObjState.Building; i++)
+		{
+			building.HealthNow = 0.1f;
+			RunFrames(1);
+		}
+		Assert.Equal(ELevelObjState.Collapsing, building.Soul.LevelObjState);
+		Assert.Equal(FixedPoint.Zero, building.HealthNow);
+	}
+
 	/// <summary>
 	/// The first battle marker of the map, Fight on its missions panel, a Normal start: the battle's loading screen.
 	/// </summary>
