@@ -266,8 +266,9 @@ public class WorldWarriorsManager {
 		{
 			if (warrior.HealthNow > 0 && warrior.Visible)
 			{
-				// Order's territory is x above 0, the other side's is x below 0; a warrior exactly
-				// at 0 counts for neither.
+				// Order's territory is x below 0, the other side's is x above 0, so an Order enemy
+				// is in ours above 0 and a Chaos enemy below 0; a warrior exactly at 0 counts for
+				// neither.
 				if ((eEnemySide == ESide.Order) ?
 						warrior.Position.x > fBoundary : 
 						warrior.Position.x < fBoundary)
