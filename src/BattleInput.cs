@@ -493,10 +493,10 @@ public class BattleInput {
 							// fDeltaTime is checked before dividing. A zero-length frame keeps the
 							// old fling speed.
 							if (fDeltaTime > 0) {
-								FixedPoint fFuckingStylusVelocity = difX / fDeltaTime;
+								FixedPoint fStylusVelocityPerSecond = difX / fDeltaTime;
 								// Running blend of 60% old and 40% new. At an old speed of 500 and
 								// a new speed of 1000 it gives 700.
-								m_fMarketplaceAutoScrollSpeed = m_fMarketplaceAutoScrollSpeed * 0.6f + fFuckingStylusVelocity.ToFloat() * 0.4f;
+								m_fMarketplaceAutoScrollSpeed = m_fMarketplaceAutoScrollSpeed * 0.6f + fStylusVelocityPerSecond.ToFloat() * 0.4f;
 							}
 						}
 						m_vLastStylusScreenPos.x = m_stylus.PosX;
