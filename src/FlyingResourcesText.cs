@@ -89,17 +89,17 @@ public class FlyingResourcesText {
         m_is2D = false;
         m_vPositionTo = vPosition + new FixedVector3(FixedPoint.Zero, FixedPoint.Zero, Global.Consts.UI.FlyingResourcesText.FlyHeight);
 
-        string a = nQuantity.ToString();
+        string strQuantity = nQuantity.ToString();
         // Zero is shown with no sign; other values get "-" on the Order side and "+" otherwise.
         if (nQuantity != 0)
         {
             if (m_battle.Game.SharedState.Side == ESide.Order)
             {
-                a = "-" + a;
+                strQuantity = "-" + strQuantity;
             }
             else
             {
-                a = "+" + a;
+                strQuantity = "+" + strQuantity;
             }
         }
 
@@ -107,7 +107,7 @@ public class FlyingResourcesText {
 
         m_text = m_world.Texts.Create();
         m_text.Font = m_battle.CommonElements.FontResources;
-        m_text.Value = a;
+        m_text.Value = strQuantity;
         m_text.ResizeToFitTextFixNoStretch();
         m_text.Scale = (FixedPoint)0.71875f;
         m_text.Depth = m_nDepth;
