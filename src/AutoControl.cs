@@ -66,7 +66,7 @@ public class AutoControl: MonoBehaviour
 
     }
 
-    public void ExitForDianXin(string aaa)
+    public void ExitForDianXin(string strMessage)
     {
       GameObject.Find("Game").SendMessage("EndGameFromEclipse", "s");
     }
