@@ -249,11 +249,11 @@ public class EndGame : Stage
 	public override void SetupWorld(World world)
 	{
 		base.SetupWorld(world);
-		FixedPoint fixedPoint = Game.SharedState.TotalSecondsPlayed / 60f;
+		FixedPoint fMinutesPlayed = Game.SharedState.TotalSecondsPlayed / 60f;
 		// Shop offer chance grows with minutes played: ((minutes - 0.9) * 2)^0.9 / 100, floored at
 		// 1e-5 inside the power and clamped to [0, 0.25]. E.g. 10 min gives 18.2^0.9, about 13.6,
 		// so 0.136; early play stays near zero.
-		FixedPoint chance = MathFixed.Clamp(MathFixed.Pow(MathFixed.Max(1E-05f, (fixedPoint - 0.9f) * 2f), 0.9f) / 100f, 0f, 0.25f);
+		FixedPoint chance = MathFixed.Clamp(MathFixed.Pow(MathFixed.Max(1E-05f, (fMinutesPlayed - 0.9f) * 2f), 0.9f) / 100f, 0f, 0.25f);
 		Game.SharedState.ShopOffers.GenerateNewRandomOffer(Game.SharedState.ItemManager, Game.SharedState.Side, chance);
 		SetupFastTextures();
 
@@ -271,17 +271,17 @@ public class EndGame : Stage
 		Game.SharedState.TotalSecondsStory = 0f;
 		// FPS of this battle, taken as 0 when the battle was 1 s or shorter, to avoid dividing by
 		// a tiny time.
-		FixedPoint fixedPoint2 = Game.SharedState.TotalSecondsPlayed > 1f ? ((FixedPoint)Game.SharedState.TotalFramesRendered / Game.SharedState.TotalSecondsPlayed) : 0f;
+		FixedPoint fBattleFPS = Game.SharedState.TotalSecondsPlayed > 1f ? ((FixedPoint)Game.SharedState.TotalFramesRendered / Game.SharedState.TotalSecondsPlayed) : 0f;
 		// New sample's weight grows with battle length, up to 0.1 at 420 s; e.g. a 210 s battle
 		// adds 0.05.
-		FixedPoint b = MathFixed.Lerp(0f, 0.1f, MathFixed.Clamp(Game.SharedState.TotalSecondsPlayed, 0f, 420f) / 420f);
+		FixedPoint fSampleWeight = MathFixed.Lerp(0f, 0.1f, MathFixed.Clamp(Game.SharedState.TotalSecondsPlayed, 0f, 420f) / 420f);
 		// Share given to the new sample: its weight relative to the accumulated weight, capped at
 		// 1. When almost no weight has built up (< 0.01), the first sample replaces the average
 		// outright.
-		FixedPoint fixedPoint3 = (Game.SharedState.AverageFPSWeight < 0.01f) ? 1f : MathFixed.Clamp01(b / Game.SharedState.AverageFPSWeight);
-		Game.SharedState.AverageFramesPerSecond = fixedPoint2 * fixedPoint3 + Game.SharedState.AverageFramesPerSecond * (1f - fixedPoint3);
-		// Accumulated weight saturates at 1, so later battles shift the average by at most b each.
-		Game.SharedState.AverageFPSWeight = MathFixed.Clamp01(Game.SharedState.AverageFPSWeight + b);
+		FixedPoint fNewSampleShare = (Game.SharedState.AverageFPSWeight < 0.01f) ? 1f : MathFixed.Clamp01(fSampleWeight / Game.SharedState.AverageFPSWeight);
+		Game.SharedState.AverageFramesPerSecond = fBattleFPS * fNewSampleShare + Game.SharedState.AverageFramesPerSecond * (1f - fNewSampleShare);
+		// Accumulated weight saturates at 1, so later battles shift the average by at most fSampleWeight each.
+		Game.SharedState.AverageFPSWeight = MathFixed.Clamp01(Game.SharedState.AverageFPSWeight + fSampleWeight);
 		// Stamps each spell used in the battle with the current time, then clears the selection so
 		// it is not stamped again.
 		foreach (EMarketplaceItem key in Game.SharedState.SelectedSpellsWithCostsInGold.Keys)
@@ -394,9 +394,9 @@ public class EndGame : Stage
 		bool isCampaignMode = !Game.SharedState.UsePrivatePassword;
 		Game.SharedState.Achievements.Init(Game, Game.SharedState.Side, isCampaignMode, null);
 		// Minutes and seconds of play, rounded to the nearest second; e.g. 125.6 s gives 2 and 6.
-		int num = MathFixed.FloorToInt(Game.SharedState.TotalSecondsPlayed + 0.5f);
-		int num2 = num / 60;
-		num -= num2 * 60;
+		int nSeconds = MathFixed.FloorToInt(Game.SharedState.TotalSecondsPlayed + 0.5f);
+		int nMinutes = nSeconds / 60;
+		nSeconds -= nMinutes * 60;
 		Rectangle2D rectangle2D = world.Rectangles.Create();
 		rectangle2D.ResizeToFullScreen();
 		rectangle2D.Alpha = 0f;
@@ -406,7 +406,7 @@ public class EndGame : Stage
 		UpdateEvent += m_fade.Update;
 		if (Game.SharedState.GameType == EGameType.Campaign && Game.SharedState.LastGame == ELastGame.Victory)
 		{
-			bool flag = false;
+			bool bNewMapWon = false;
 			if (Game.SharedState.Side == ESide.Order)
 			{
 				// Order compares MapNumber + 1 while Chaos compares MapNumber, so the two won-map
@@ -414,25 +414,25 @@ public class EndGame : Stage
 				if (Game.SharedState.MapNumber + 1 >= Game.SharedState.WonOrderMaps)
 				{
 					Game.SharedState.WonOrderMaps++;
-					flag = true;
+					bNewMapWon = true;
 				}
 			}
 			else if (Game.SharedState.MapNumber >= Game.SharedState.WonChaosMaps)
 			{
 				Game.SharedState.WonChaosMaps++;
-				flag = true;
+				bNewMapWon = true;
 			}
-			int num3 = Game.SharedState.WonOrderMaps + Game.SharedState.WonChaosMaps;
+			int nWonMaps = Game.SharedState.WonOrderMaps + Game.SharedState.WonChaosMaps;
 			// Only the very first new map won across both sides fires the effective-playing call.
-			if (flag && num3 == 1)
+			if (bNewMapWon && nWonMaps == 1)
 			{
 				Wrappers.CallFn_onEffectivePlaying();
 			}
-			Wrappers.CallFn_sendOfferWallOffersRequest(num3);
-			if (flag)
+			Wrappers.CallFn_sendOfferWallOffersRequest(nWonMaps);
+			if (bNewMapWon)
 			{
-				Wrappers.CallFn_onNewMapCompleted(num3);
-				Wrappers.CallFn_onSetPlayerLevel(num3);
+				Wrappers.CallFn_onNewMapCompleted(nWonMaps);
+				Wrappers.CallFn_onSetPlayerLevel(nWonMaps);
 			}
 		}
 		m_sharedPanels.CurrencyBoxes.Enabled = false;
@@ -480,21 +480,21 @@ public class EndGame : Stage
 				if (Game.SharedState.LastBattleMarketItemUses[i] != 0)
 				{
 					Game.SharedState.TotalMarketplaceItemUses[i] += Game.SharedState.LastBattleMarketItemUses[i];
-					int num = Game.SharedState.TotalMarketplaceItemUses[i];
-					if (num > 0)
+					int nTotalUses = Game.SharedState.TotalMarketplaceItemUses[i];
+					if (nTotalUses > 0)
 					{
 						EMarketplaceItem dwMarketID = (EMarketplaceItem)i;
 						switch (Marketplace.GetMarketplaceItemType(dwMarketID))
 						{
 						case EMarketplaceItemType.Warrior:
-							OpenGraph.PostRecruitedWarriors(dwMarketID, num, Game.SharedState);
+							OpenGraph.PostRecruitedWarriors(dwMarketID, nTotalUses, Game.SharedState);
 							break;
 						case EMarketplaceItemType.Building:
-							OpenGraph.PostConstructedBuildings(dwMarketID, num, Game.SharedState);
+							OpenGraph.PostConstructedBuildings(dwMarketID, nTotalUses, Game.SharedState);
 							break;
 						case EMarketplaceItemType.Spell:
 						case EMarketplaceItemType.Enchantment:
-							OpenGraph.PostFavouriteSpell(dwMarketID, num, Game.SharedState);
+							OpenGraph.PostFavouriteSpell(dwMarketID, nTotalUses, Game.SharedState);
 							break;
 						}
 					}
@@ -513,10 +513,10 @@ public class EndGame : Stage
 	{
 		// Hit area is a box around the entity center; its half-size is scaled by the sensitivity
 		// multipliers.
-		FixedPoint a = entity.Width * 0.5f * Global.Consts.Campaign.CurrencyBox.SensitivityAreaWidthMult;
-		FixedPoint b = entity.Height * 0.5f * Global.Consts.Campaign.CurrencyBox.SensitivityAreaHeightMult;
-		FixedVector2 fixedVector = new FixedVector2(MathFixed.Abs(entity.CenterPos.x - Game.Stylus.PosX), MathFixed.Abs(entity.CenterPos.y - Game.Stylus.PosY));
-		if (fixedVector.x < a && fixedVector.y < b)
+		FixedPoint fHalfWidth = entity.Width * 0.5f * Global.Consts.Campaign.CurrencyBox.SensitivityAreaWidthMult;
+		FixedPoint fHalfHeight = entity.Height * 0.5f * Global.Consts.Campaign.CurrencyBox.SensitivityAreaHeightMult;
+		FixedVector2 vDistance = new FixedVector2(MathFixed.Abs(entity.CenterPos.x - Game.Stylus.PosX), MathFixed.Abs(entity.CenterPos.y - Game.Stylus.PosY));
+		if (vDistance.x < fHalfWidth && vDistance.y < fHalfHeight)
 		{
 			FixedVector2 pos = entity.CenterPos + new FixedVector2(0f, 70f * Stage.FixNoStretch);
 			Helper.Show(new Helper.HelperStrings(Game.SharedState.Texts, Game.SharedState.Side, eHelper), pos, true);
@@ -567,10 +567,10 @@ public class EndGame : Stage
 			}
 			// Comparing the state before and after adding the time makes the check fire on exactly
 			// one frame per hold.
-			bool flag = m_fStylusDownTime > Global.Consts.UI.Helper.ItemHoldDuration;
+			bool bWasHeldLongEnough = m_fStylusDownTime > Global.Consts.UI.Helper.ItemHoldDuration;
 			m_fStylusDownTime += fDeltaTime;
-			bool flag2 = m_fStylusDownTime > Global.Consts.UI.Helper.ItemHoldDuration;
-			if (!flag && flag2)
+			bool bIsHeldLongEnough = m_fStylusDownTime > Global.Consts.UI.Helper.ItemHoldDuration;
+			if (!bWasHeldLongEnough && bIsHeldLongEnough)
 			{
 				CheckHelperForPowerups(m_sharedPanels.PowerupsPanelForCampaign);
 				CheckHelperForPowerups(m_sharedPanels.PowerupsPanelForMultiplayer);
@@ -685,11 +685,11 @@ public class EndGame : Stage
 		{
 			m_sharedPanels.FadeToPlay();
 			xmAnalytics.ClickRetryBtn();
-			RelatedButtons.ButtonSelectedEventArgs buttonSelectedEventArgs2 = e as RelatedButtons.ButtonSelectedEventArgs;
-			Button selectedButton2 = buttonSelectedEventArgs2.GetSelectedButton();
+			RelatedButtons.ButtonSelectedEventArgs buttonSelectedEventArgs = e as RelatedButtons.ButtonSelectedEventArgs;
+			Button selectedButton = buttonSelectedEventArgs.GetSelectedButton();
 			if (ConnectionNeeded())
 			{
-				m_loginPanel.ClickedMissionsPanelButton = selectedButton2;
+				m_loginPanel.ClickedMissionsPanelButton = selectedButton;
 				m_panelManager.ShowPanel(m_loginPanel);
 			}
 			else
@@ -727,12 +727,12 @@ public class EndGame : Stage
 	/// </summary>
 	protected void CalculateRewards()
 	{
-		int num = Mathf.RoundToInt(Mathf.Pow(Mathf.Max(Game.SharedState.DamageDoneByPlayerWarriors, Game.SharedState.DamageDoneByPlayerBuildings) * 8f, 0.72f));
+		int nGold = Mathf.RoundToInt(Mathf.Pow(Mathf.Max(Game.SharedState.DamageDoneByPlayerWarriors, Game.SharedState.DamageDoneByPlayerBuildings) * 8f, 0.72f));
 		if (Game.SharedState.LastGame == ELastGame.Defeat)
 		{
-			num = Mathf.RoundToInt((float)num * 0.25f);
+			nGold = Mathf.RoundToInt((float)nGold * 0.25f);
 		}
-		int num2 = 0;
+		int nDiamonds = 0;
 		if (Game.SharedState.GameType == EGameType.Multiplayer || Game.SharedState.GameType == EGameType.SingleMultiplayer)
 		{
 			if (!Game.SharedState.UsePrivatePassword)
@@ -740,19 +740,19 @@ public class EndGame : Stage
 				// Automatch diamonds: a victory earns 2, plus 1 if the battle lasted 420 s or
 				// less. A defeat earns 1 only if it lasted longer than 420 s. Private-password
 				// games earn none.
-				int num3 = MathFixed.RoundToInt(Game.SharedState.TotalSecondsPlayed);
-				bool flag = num3 <= 420;
+				int nSeconds = MathFixed.RoundToInt(Game.SharedState.TotalSecondsPlayed);
+				bool bShortBattle = nSeconds <= 420;
 				if (Game.SharedState.LastGame == ELastGame.Victory)
 				{
-					num2 += 2;
-					if (flag)
+					nDiamonds += 2;
+					if (bShortBattle)
 					{
-						num2++;
+						nDiamonds++;
 					}
 				}
-				else if (!flag)
+				else if (!bShortBattle)
 				{
-					num2++;
+					nDiamonds++;
 				}
 			}
 		}
@@ -760,18 +760,18 @@ public class EndGame : Stage
 		{
 			// Campaign diamonds equal the number of missions completed, one star per mission later
 			// in RewardForNextDiamondAndStar.
-			num2 = Game.SharedState.CompletedMissionsList.Count;
+			nDiamonds = Game.SharedState.CompletedMissionsList.Count;
 		}
-		Game.SharedState.RewardGold.Set(num);
-		Game.SharedState.RewardDiamonds.Set(num2);
-		Game.MainServerCommunications.SendIngameTransactionMessage("EndGame", "Reward", "Combat", "-", num, "Gold");
+		Game.SharedState.RewardGold.Set(nGold);
+		Game.SharedState.RewardDiamonds.Set(nDiamonds);
+		Game.MainServerCommunications.SendIngameTransactionMessage("EndGame", "Reward", "Combat", "-", nGold, "Gold");
 		if (Game.SharedState.GameType == EGameType.Multiplayer || Game.SharedState.GameType == EGameType.SingleMultiplayer)
 		{
-			Game.MainServerCommunications.SendIngameTransactionMessage("EndGame", "Reward", "Multiplayer", "-", num2, "Diamonds");
+			Game.MainServerCommunications.SendIngameTransactionMessage("EndGame", "Reward", "Multiplayer", "-", nDiamonds, "Diamonds");
 		}
 		else
 		{
-			Game.MainServerCommunications.SendIngameTransactionMessage("EndGame", "Reward", "Missions", "-", num2, "Diamonds");
+			Game.MainServerCommunications.SendIngameTransactionMessage("EndGame", "Reward", "Missions", "-", nDiamonds, "Diamonds");
 		}
 	}
 
@@ -870,26 +870,26 @@ public class EndGame : Stage
 
 	protected string GetFacebookPostString()
 	{
-		int num = Game.SharedState.MapNumber + 1;
+		int nMapsCompleted = Game.SharedState.MapNumber + 1;
 		string mapName = m_missionsPanel.GetMapName();
 		// Campaign progress percent: (MapNumber + 1) * 100 / map count, rounded; e.g. map 4 of 20
 		// gives 25.
-		int num2 = Mathf.RoundToInt((float)num * 100f / (float)Global.Consts.Campaign.BattleMap.Count);
-		bool flag = Game.SharedState.Side == ESide.Order;
-		string text = Game.SharedState.Texts.GetText((!flag) ? "OurFearlessWarriors" : "OurFaithfulWarriors").Replace("{map title}", mapName);
-		string text2 = Game.SharedState.Texts.GetText((!flag) ? "ChaosSideCampaignIsNow" : "OrderSideCampaignIsNow").Replace("{number}", num2.ToString());
-		return text + " " + text2;
+		int nProgressPercent = Mathf.RoundToInt((float)nMapsCompleted * 100f / (float)Global.Consts.Campaign.BattleMap.Count);
+		bool bOrder = Game.SharedState.Side == ESide.Order;
+		string strFirstLine = Game.SharedState.Texts.GetText((!bOrder) ? "OurFearlessWarriors" : "OurFaithfulWarriors").Replace("{map title}", mapName);
+		string strSecondLine = Game.SharedState.Texts.GetText((!bOrder) ? "ChaosSideCampaignIsNow" : "OrderSideCampaignIsNow").Replace("{number}", nProgressPercent.ToString());
+		return strFirstLine + " " + strSecondLine;
 	}
 
 	protected string GetTwitterPostString()
 	{
-		int num = Game.SharedState.MapNumber + 1;
-		int num2 = Mathf.RoundToInt((float)num * 100f / (float)Global.Consts.Campaign.BattleMap.Count);
-		bool flag = Game.SharedState.Side == ESide.Order;
-		string text = Game.SharedState.Texts.GetText("MapIsConquered").Replace("{map title}", m_missionsPanel.GetMapName());
-		string text2 = Game.SharedState.Texts.GetText((!flag) ? "ChaosCampaignIsNow" : "OrderCampaignIsNow").Replace("{number}", num2.ToString());
+		int nMapsCompleted = Game.SharedState.MapNumber + 1;
+		int nProgressPercent = Mathf.RoundToInt((float)nMapsCompleted * 100f / (float)Global.Consts.Campaign.BattleMap.Count);
+		bool bOrder = Game.SharedState.Side == ESide.Order;
+		string strFirstLine = Game.SharedState.Texts.GetText("MapIsConquered").Replace("{map title}", m_missionsPanel.GetMapName());
+		string strSecondLine = Game.SharedState.Texts.GetText((!bOrder) ? "ChaosCampaignIsNow" : "OrderCampaignIsNow").Replace("{number}", nProgressPercent.ToString());
 		string hashtags = "#Android #AndroidGames #TalriTec http://short.example/battle_twp";
-		return text + " " + text2 + " " + hashtags;
+		return strFirstLine + " " + strSecondLine + " " + hashtags;
 	}
 
 	protected void StartFadeoutToLoadingScreen()
@@ -1014,22 +1014,22 @@ public class EndGame : Stage
 			MakeSureMissionsPanelIsVisible();
 		}
 		SwitchToEndgameStage(EEndGameStage.AfterGoldDelay);
-		int num = Game.SharedState.RewardGold.Get();
-		if (num > 0)
+		int nGold = Game.SharedState.RewardGold.Get();
+		if (nGold > 0)
 		{
-			RewardGold(num);
+			RewardGold(nGold);
 		}
-		int num2 = 0;
+		int nDiamondsGiven = 0;
 		// One call per diamond, so each one also awards the matching star and mission, exactly as
 		// the animated path does.
 		while (Game.SharedState.RewardDiamonds.Get() > 0)
 		{
 			RewardForNextDiamondAndStar();
-			num2++;
+			nDiamondsGiven++;
 		}
 		// A progress update is sent only if something was actually paid here, so repeated calls do
 		// not resend it.
-		if (num > 0 || num2 > 0)
+		if (nGold > 0 || nDiamondsGiven > 0)
 		{
 			Game.MainServerCommunications.SendProgressUpdate();
 		}
@@ -1143,15 +1143,15 @@ public class EndGame : Stage
 			int mapNumber = sharedState.MapNumber;
 			// Takes the first entry and removes it by value; the order of stars follows the list
 			// order.
-			int num = sharedState.CompletedMissionsList[0];
-			sharedState.CompletedMissionsList.Remove(num);
+			int nMissionIndex = sharedState.CompletedMissionsList[0];
+			sharedState.CompletedMissionsList.Remove(nMissionIndex);
 			MapMissions mapMissions = ((sharedState.Side != ESide.Order) ? sharedState.ChaosMissionLists[mapNumber] : sharedState.OrderMissionLists[mapNumber]);
-			mapMissions.AllMissionsList[num].Completed = true;
-			m_missionsPanel.MissionBars.RewardStar(num);
+			mapMissions.AllMissionsList[nMissionIndex].Completed = true;
+			m_missionsPanel.MissionBars.RewardStar(nMissionIndex);
 			Game.SoundPlayer.PlayOneShot(m_sndStarReward);
 			sharedState.PlayerStars.Inc(1);
-			int num2 = Game.SharedState.PlayerStars.Get();
-			m_sharedPanels.CurrencyBoxes.CurrencyStars.Update(Global.Consts.Campaign.CurrencyBox.ValueChangeUpAnimationDuration, num2);
+			int nStars = Game.SharedState.PlayerStars.Get();
+			m_sharedPanels.CurrencyBoxes.CurrencyStars.Update(Global.Consts.Campaign.CurrencyBox.ValueChangeUpAnimationDuration, nStars);
 			m_sharedPanels.ShopPanelCenter.UpdateUpgrades();
 			m_sharedPanels.ShopPanelLeft.UpdateUpgrades();
 			m_sharedPanels.ShopPanelRight.UpdateUpgrades();
@@ -1167,7 +1167,7 @@ public class EndGame : Stage
 	/// </summary>
 	protected void CheckAndUnlockSpellsForStars()
 	{
-		EMarketplaceItem[] array = ((Game.SharedState.Side == ESide.Order) ? new EMarketplaceItem[8]
+		EMarketplaceItem[] aeOwnSideItems = ((Game.SharedState.Side == ESide.Order) ? new EMarketplaceItem[8]
 		{
 			EMarketplaceItem.Spell_Sprint,
 			EMarketplaceItem.Spell_Might,
@@ -1188,7 +1188,7 @@ public class EndGame : Stage
 			EMarketplaceItem.Enchantment_Spikes,
 			EMarketplaceItem.Enchantment_Overwork
 		});
-		EMarketplaceItem[] array2 = ((Game.SharedState.Side == ESide.Order) ? new EMarketplaceItem[8]
+		EMarketplaceItem[] aeOtherSideItems = ((Game.SharedState.Side == ESide.Order) ? new EMarketplaceItem[8]
 		{
 			EMarketplaceItem.Spell_Berserker,
 			EMarketplaceItem.Spell_StoneSkin,
@@ -1211,23 +1211,23 @@ public class EndGame : Stage
 		});
 		for (int i = 0; i < Global.Consts.Campaign.MaxPowerups; i++)
 		{
-			EMarketplaceItem index = array[i];
-			SpellItemData spellItemData = Game.SharedState.ItemManager.GetItemData(index) as SpellItemData;
+			EMarketplaceItem eItem = aeOwnSideItems[i];
+			SpellItemData spellItemData = Game.SharedState.ItemManager.GetItemData(eItem) as SpellItemData;
 			int starsRequired = spellItemData.StarsRequired;
 			if (Game.SharedState.PlayerStars.Get() >= starsRequired)
 			{
-				Game.SharedState.ItemManager.GetItemData(index).Available = true;
+				Game.SharedState.ItemManager.GetItemData(eItem).Available = true;
 				m_sharedPanels.PowerupsPanelForCampaign.Powerups[i].Unlock();
 			}
 			// An unlocked item shows a diamond cost of 0; a locked one shows the stars it still
 			// needs.
-			m_sharedPanels.PowerupsPanelForCampaign.Powerups[i].CostDiamonds = (Game.SharedState.ItemManager.GetItemData(index).Available ? 0 : starsRequired);
-			index = array2[i];
-			spellItemData = Game.SharedState.ItemManager.GetItemData(index) as SpellItemData;
+			m_sharedPanels.PowerupsPanelForCampaign.Powerups[i].CostDiamonds = (Game.SharedState.ItemManager.GetItemData(eItem).Available ? 0 : starsRequired);
+			eItem = aeOtherSideItems[i];
+			spellItemData = Game.SharedState.ItemManager.GetItemData(eItem) as SpellItemData;
 			starsRequired = spellItemData.StarsRequired;
 			if (Game.SharedState.PlayerStars.Get() >= starsRequired)
 			{
-				Game.SharedState.ItemManager.GetItemData(index).Available = true;
+				Game.SharedState.ItemManager.GetItemData(eItem).Available = true;
 			}
 		}
 	}
@@ -1312,14 +1312,14 @@ public class EndGame : Stage
 			// slowly; e.g. halfway through the phase, 1 - 0.5^4 = 0.9375 of the reward is already
 			// shown. Once the stage has advanced this frame the fraction is forced to exactly 1 so
 			// rounding cannot leave gold unpaid.
-			float num = ((m_eEndGameStage == EEndGameStage.AfterGoldDelay) ? 1f : (1f - Mathf.Pow(m_stagePhase.InvValue.ToFloat(), 4f)));
-			int num2 = Mathf.RoundToInt((float)m_nPlayersGoldRewardMax * num);
+			float fShownFraction = ((m_eEndGameStage == EEndGameStage.AfterGoldDelay) ? 1f : (1f - Mathf.Pow(m_stagePhase.InvValue.ToFloat(), 4f)));
+			int nGoldShown = Mathf.RoundToInt((float)m_nPlayersGoldRewardMax * fShownFraction);
 			// Pays only the difference from what was already given, so the sum of all per-frame
 			// payments equals m_nPlayersGoldRewardMax; the difference can be zero on frames where
 			// the rounded value does not change.
-			int num3 = num2 - m_nPlayersGoldRewardGiven;
-			m_nPlayersGoldRewardGiven += num3;
-			RewardGold(num3);
+			int nGoldToGive = nGoldShown - m_nPlayersGoldRewardGiven;
+			m_nPlayersGoldRewardGiven += nGoldToGive;
+			RewardGold(nGoldToGive);
 			break;
 		}
 		case EEndGameStage.AfterGoldDelay:
