@@ -191,7 +191,7 @@ public class InGamePurchasePanel : Panel
 		this.VisiblePanelPos = new FixedVector2((FixedPoint)(Stage.ScreenWidth / 2), (FixedPoint)245f * Stage.FixY);
 		// Starts off screen, 800 scaled units below. The base Panel presumably slides between
 		// HiddenPanelPos and VisiblePanelPos.
-		this.HiddenPanelPos = new FixedVector2((FixedPoint)(Stage.ScreenWidth / 2), (FixedPoint)(-(FixedPoint)800f * Stage.FixY));
+		this.HiddenPanelPos = new FixedVector2((FixedPoint)(Stage.ScreenWidth / 2), (-(FixedPoint)800f * Stage.FixY));
 		this.CenterPos = this.HiddenPanelPos;
 		this.m_lockedEntitiesManager = new LockedEntitiesManager();
 	}
@@ -424,10 +424,10 @@ public class InGamePurchasePanel : Panel
 		this.m_ePurchasedResource = EBattleResource.Unknown;
 		EMarketplaceItemType marketplaceItemType = Marketplace.GetMarketplaceItemType(marketItem.Item);
 		ItemUpgrade itemUpgrade = new ItemUpgrade(this.m_texts, marketItem.Item);
-		bool flag = marketplaceItemType == EMarketplaceItemType.Spell || marketplaceItemType == EMarketplaceItemType.Enchantment;
+		bool bIsSpellOrEnchantment = marketplaceItemType == EMarketplaceItemType.Spell || marketplaceItemType == EMarketplaceItemType.Enchantment;
 		// Spells and enchantments read their data from ItemManager. The cast assumes the item data
 		// for these types is a SpellItemData; any other type throws NullReferenceException here.
-		if (flag)
+		if (bIsSpellOrEnchantment)
 		{
 			SpellItemData spellItemData = this.m_game.SharedState.ItemManager.GetItemData(marketItem.Item) as SpellItemData;
 			this.m_bAlreadyUnlocked = spellItemData.Available;
@@ -462,27 +462,27 @@ public class InGamePurchasePanel : Panel
 		this.m_textYouNeedAdditional.Alpha = (FixedPoint)0f;
 		this.m_textNeedResCount.Alpha = (FixedPoint)0f;
 		this.m_textNeedResReason.Alpha = (FixedPoint)0f;
-		this.m_spriteIcon.Texture = ((!flag) ? Shop.GetItemMainTexture(this.m_shopElements.m_texShopItemPics, marketItem.Item, true) : marketItem.ItemTexEnabled);
+		this.m_spriteIcon.Texture = ((!bIsSpellOrEnchantment) ? Shop.GetItemMainTexture(this.m_shopElements.m_texShopItemPics, marketItem.Item, true) : marketItem.ItemTexEnabled);
 		this.m_spriteIcon.ResizeToTextureFixNoStretch();
 		// Shop item pictures are drawn at half size and spell textures at full size.
-		this.m_spriteIcon.Scale = (FixedPoint)((!flag) ? 0.5f : 1f);
-		this.Title = ((!flag) ? itemUpgrade.Name : this.GetSpellTitle(marketItem.Item));
+		this.m_spriteIcon.Scale = (FixedPoint)((!bIsSpellOrEnchantment) ? 0.5f : 1f);
+		this.Title = ((!bIsSpellOrEnchantment) ? itemUpgrade.Name : this.GetSpellTitle(marketItem.Item));
 		this.m_textPurchasePermanently.Value = ((!this.m_bAlreadyUnlocked) ? this.m_texts.GetText("UnlockPermanently") : this.m_texts.GetText("EnableInBattle"));
 		this.m_textPurchasePermanently.ResizeToFitTextFixNoStretch();
 		// Label overflow limit. When a label's unscaled width, divided by 1.2, exceeds the button
 		// width in unscaled units, the width is clamped to 1.2 × button width / scale. For
 		// example, with a 100 px button at scale 0.6, the limit is about 200 unscaled units, which
 		// is about 120 px on screen.
-		FixedPoint fixedPoint = (FixedPoint)1.2f;
-		if (this.m_textPurchasePermanently.Width / fixedPoint > this.m_btnConfirm1.Entity.Width / this.m_textPurchasePermanently.Scale)
+		FixedPoint fMaxLabelOverflow = (FixedPoint)1.2f;
+		if (this.m_textPurchasePermanently.Width / fMaxLabelOverflow > this.m_btnConfirm1.Entity.Width / this.m_textPurchasePermanently.Scale)
 		{
-			this.m_textPurchasePermanently.Width = this.m_btnConfirm1.Entity.Width / this.m_textPurchasePermanently.Scale * fixedPoint;
+			this.m_textPurchasePermanently.Width = this.m_btnConfirm1.Entity.Width / this.m_textPurchasePermanently.Scale * fMaxLabelOverflow;
 		}
 		this.m_textPurchaseForOneBattle.Value = this.m_texts.GetText("TryOnce");
 		this.m_textPurchaseForOneBattle.ResizeToFitTextFixNoStretch();
-		if (this.m_textPurchaseForOneBattle.Width / fixedPoint > this.m_btnConfirm2.Entity.Width / this.m_textPurchaseForOneBattle.Scale)
+		if (this.m_textPurchaseForOneBattle.Width / fMaxLabelOverflow > this.m_btnConfirm2.Entity.Width / this.m_textPurchaseForOneBattle.Scale)
 		{
-			this.m_textPurchaseForOneBattle.Width = this.m_btnConfirm2.Entity.Width / this.m_textPurchaseForOneBattle.Scale * fixedPoint;
+			this.m_textPurchaseForOneBattle.Width = this.m_btnConfirm2.Entity.Width / this.m_textPurchaseForOneBattle.Scale * fMaxLabelOverflow;
 		}
 		this.m_textConfirm1Price.Value = this.m_nPrice1.ToString();
 		this.m_textConfirm1Price.ResizeToFitTextFixNoStretch();
@@ -496,59 +496,59 @@ public class InGamePurchasePanel : Panel
 	/// </summary>
 	protected string GetSpellTitle(EMarketplaceItem eItem)
 	{
-		string result = string.Empty;
+		string strTitle = string.Empty;
 		switch (eItem)
 		{
 		case EMarketplaceItem.Spell_Berserker:
-			result = this.m_texts.GetText("BerserkerSpell");
+			strTitle = this.m_texts.GetText("BerserkerSpell");
 			break;
 		case EMarketplaceItem.Spell_Duplicate:
-			result = this.m_texts.GetText("DuplicateSpell");
+			strTitle = this.m_texts.GetText("DuplicateSpell");
 			break;
 		case EMarketplaceItem.Spell_Heal:
-			result = this.m_texts.GetText("HealSpell");
+			strTitle = this.m_texts.GetText("HealSpell");
 			break;
 		case EMarketplaceItem.Spell_Invisibility:
-			result = this.m_texts.GetText("InvisibilitySpell");
+			strTitle = this.m_texts.GetText("InvisibilitySpell");
 			break;
 		case EMarketplaceItem.Spell_Might:
-			result = this.m_texts.GetText("MightSpell");
+			strTitle = this.m_texts.GetText("MightSpell");
 			break;
 		case EMarketplaceItem.Spell_Reanimate:
-			result = this.m_texts.GetText("ReanimateSpell");
+			strTitle = this.m_texts.GetText("ReanimateSpell");
 			break;
 		case EMarketplaceItem.Spell_Sprint:
-			result = this.m_texts.GetText("SprintSpell");
+			strTitle = this.m_texts.GetText("SprintSpell");
 			break;
 		case EMarketplaceItem.Spell_StoneSkin:
-			result = this.m_texts.GetText("StoneSkinSpell");
+			strTitle = this.m_texts.GetText("StoneSkinSpell");
 			break;
 		case EMarketplaceItem.Enchantment_Armour:
-			result = this.m_texts.GetText("ArmourSpell");
+			strTitle = this.m_texts.GetText("ArmourSpell");
 			break;
 		case EMarketplaceItem.Enchantment_DoubleEffort:
-			result = this.m_texts.GetText("DoubleEffortSpell");
+			strTitle = this.m_texts.GetText("DoubleEffortSpell");
 			break;
 		case EMarketplaceItem.Enchantment_Explosives:
-			result = this.m_texts.GetText("ExplosivesSpell");
+			strTitle = this.m_texts.GetText("ExplosivesSpell");
 			break;
 		case EMarketplaceItem.Enchantment_Fear:
-			result = this.m_texts.GetText("FearSpell");
+			strTitle = this.m_texts.GetText("FearSpell");
 			break;
 		case EMarketplaceItem.Enchantment_Overwork:
-			result = this.m_texts.GetText("OverworkSpell");
+			strTitle = this.m_texts.GetText("OverworkSpell");
 			break;
 		case EMarketplaceItem.Enchantment_PatchUp:
-			result = this.m_texts.GetText("PatchUpSpell");
+			strTitle = this.m_texts.GetText("PatchUpSpell");
 			break;
 		case EMarketplaceItem.Enchantment_Repair:
-			result = this.m_texts.GetText("RepairSpell");
+			strTitle = this.m_texts.GetText("RepairSpell");
 			break;
 		case EMarketplaceItem.Enchantment_Spikes:
-			result = this.m_texts.GetText("SpikesSpell");
+			strTitle = this.m_texts.GetText("SpikesSpell");
 			break;
 		}
-		return result;
+		return strTitle;
 	}
 
 	/// <summary>
@@ -562,7 +562,7 @@ public class InGamePurchasePanel : Panel
 		this.m_eCurrency2 = ECurrency.Gold;
 		this.m_ePurchasedResource = eResource;
 		this.m_eUnlockedItem = EMarketplaceItem.Unknown;
-		string text = string.Empty;
+		string strDescription = string.Empty;
 		this.m_ePanelType = InGamePurchasePanel.EPanelType.Resource;
 		// A resource not listed keeps the prices, amounts, title and icon from the previous Setup,
 		// and its description stays empty.
@@ -575,7 +575,7 @@ public class InGamePurchasePanel : Panel
 			this.m_nPrice2 = Global.Consts.Battle.InGamePurchases.ChaosFood.Price2;
 			this.m_nPurchaseAmmount1 = Global.Consts.Battle.InGamePurchases.ChaosFood.Units1;
 			this.m_nPurchaseAmmount2 = Global.Consts.Battle.InGamePurchases.ChaosFood.Units2;
-			text = this.m_texts.GetText("FoodDescription");
+			strDescription = this.m_texts.GetText("FoodDescription");
 			break;
 		case EBattleResource.OrderFood:
 			this.Title = this.m_texts.GetText("BuyFood");
@@ -584,7 +584,7 @@ public class InGamePurchasePanel : Panel
 			this.m_nPrice2 = Global.Consts.Battle.InGamePurchases.OrderFood.Price2;
 			this.m_nPurchaseAmmount1 = Global.Consts.Battle.InGamePurchases.OrderFood.Units1;
 			this.m_nPurchaseAmmount2 = Global.Consts.Battle.InGamePurchases.OrderFood.Units2;
-			text = this.m_texts.GetText("FoodDescription");
+			strDescription = this.m_texts.GetText("FoodDescription");
 			break;
 		case EBattleResource.Faith:
 			this.Title = this.m_texts.GetText("BuyFaith");
@@ -593,7 +593,7 @@ public class InGamePurchasePanel : Panel
 			this.m_nPrice2 = Global.Consts.Battle.InGamePurchases.Faith.Price2;
 			this.m_nPurchaseAmmount1 = Global.Consts.Battle.InGamePurchases.Faith.Units1;
 			this.m_nPurchaseAmmount2 = Global.Consts.Battle.InGamePurchases.Faith.Units2;
-			text = this.m_texts.GetText("FaithDescription");
+			strDescription = this.m_texts.GetText("FaithDescription");
 			break;
 		case EBattleResource.Rage:
 			this.Title = this.m_texts.GetText("BuyRage");
@@ -602,7 +602,7 @@ public class InGamePurchasePanel : Panel
 			this.m_nPrice2 = Global.Consts.Battle.InGamePurchases.Rage.Price2;
 			this.m_nPurchaseAmmount1 = Global.Consts.Battle.InGamePurchases.Rage.Units1;
 			this.m_nPurchaseAmmount2 = Global.Consts.Battle.InGamePurchases.Rage.Units2;
-			text = this.m_texts.GetText("RageDescription");
+			strDescription = this.m_texts.GetText("RageDescription");
 			break;
 		}
 		// The enum value is used directly as an index into m_texBattleResourcesPics. The texture
@@ -619,7 +619,7 @@ public class InGamePurchasePanel : Panel
 		this.m_textYouNeedAdditional.Alpha = (FixedPoint)0f;
 		this.m_textNeedResCount.Alpha = (FixedPoint)0f;
 		this.m_textNeedResReason.Alpha = (FixedPoint)0f;
-		this.m_textResourceInfo.SetText(text);
+		this.m_textResourceInfo.SetText(strDescription);
 		this.m_textConfirm1Price.Value = this.m_nPrice1.ToString();
 		this.m_textConfirm1Price.ResizeToFitTextFixNoStretch();
 		this.m_textConfirm2Price.Value = this.m_nPrice2.ToString();
@@ -701,34 +701,34 @@ public class InGamePurchasePanel : Panel
 		this.m_spriteResIcon.ResizeToTextureFixNoStretch();
 		this.m_spriteResIcon.Scale = (FixedPoint)0.8f;
 		EMarketplaceItemType marketplaceItemType = Marketplace.GetMarketplaceItemType(marketItem.Item);
-		string text = string.Empty;
+		string strReason = string.Empty;
 		// Other item types leave the reason text empty.
 		switch (marketplaceItemType)
 		{
 		case EMarketplaceItemType.Warrior:
-			text = this.m_texts.GetText("ToPurchaseThisWarrior");
+			strReason = this.m_texts.GetText("ToPurchaseThisWarrior");
 			break;
 		case EMarketplaceItemType.Building:
-			text = this.m_texts.GetText("ToPurchaseThisBuilding");
+			strReason = this.m_texts.GetText("ToPurchaseThisBuilding");
 			break;
 		case EMarketplaceItemType.Spell:
 		case EMarketplaceItemType.Enchantment:
-			text = this.m_texts.GetText("ToPurchaseThisSpell");
+			strReason = this.m_texts.GetText("ToPurchaseThisSpell");
 			break;
 		}
-		this.m_textNeedResReason.Value = text;
+		this.m_textNeedResReason.Value = strReason;
 		// Some localized texts start with a comma that belongs after the number. The comma is
 		// moved onto the count, and the rest is trimmed so the reason line does not start with
 		// punctuation or a space.
-		if (text.StartsWith(","))
+		if (strReason.StartsWith(","))
 		{
 			this.m_textNeedResCount.Value = nRequiredAmmount.ToString() + ",";
-			this.m_textNeedResReason.Value = text.Substring(1).Trim();
+			this.m_textNeedResReason.Value = strReason.Substring(1).Trim();
 		}
 		else
 		{
 			this.m_textNeedResCount.Value = nRequiredAmmount.ToString();
-			this.m_textNeedResReason.Value = text;
+			this.m_textNeedResReason.Value = strReason;
 		}
 		this.m_textNeedResCount.ResizeToFitTextFixNoStretch();
 		this.m_textNeedResReason.ResizeToFitTextFixNoStretch();
@@ -751,25 +751,25 @@ public class InGamePurchasePanel : Panel
 	/// </summary>
 	public void SetupButtons()
 	{
-		FixedPoint fixedPoint = this.m_spriteConfirmCurrency1.Width * this.m_spriteConfirmCurrency1.Scale;
-		FixedPoint fixedPoint2 = (FixedPoint)5 * Stage.FixNoStretch;
-		FixedPoint fixedPoint3 = this.m_textConfirm1Price.Width * this.m_textConfirm1Price.Scale;
-		FixedPoint fixedPoint4 = fixedPoint + fixedPoint2 + fixedPoint3;
-		this.m_spriteConfirmCurrency1.CenterPos = this.m_btnConfirm1.Entity.CenterPos + new FixedVector2((fixedPoint - fixedPoint4) / (FixedPoint)2, (FixedPoint)0 * Stage.FixNoStretch);
+		FixedPoint fCurrencyIconWidth = this.m_spriteConfirmCurrency1.Width * this.m_spriteConfirmCurrency1.Scale;
+		FixedPoint fGap = (FixedPoint)5 * Stage.FixNoStretch;
+		FixedPoint fPriceWidth = this.m_textConfirm1Price.Width * this.m_textConfirm1Price.Scale;
+		FixedPoint fTotalWidth = fCurrencyIconWidth + fGap + fPriceWidth;
+		this.m_spriteConfirmCurrency1.CenterPos = this.m_btnConfirm1.Entity.CenterPos + new FixedVector2((fCurrencyIconWidth - fTotalWidth) / (FixedPoint)2, (FixedPoint)0 * Stage.FixNoStretch);
 		// The price text is raised 4 scaled units so it lines up visually with the icon.
-		this.m_textConfirm1Price.CenterPos = this.m_btnConfirm1.Entity.CenterPos + new FixedVector2((fixedPoint4 - fixedPoint3) / (FixedPoint)2, (FixedPoint)4 * Stage.FixNoStretch);
+		this.m_textConfirm1Price.CenterPos = this.m_btnConfirm1.Entity.CenterPos + new FixedVector2((fTotalWidth - fPriceWidth) / (FixedPoint)2, (FixedPoint)4 * Stage.FixNoStretch);
 		this.m_lockedEntitiesManager.Unlock(this.m_spriteConfirmCurrency1);
 		this.m_lockedEntitiesManager.Unlock(this.m_textConfirm1Price);
 		this.m_lockedEntitiesManager.Lock(this.m_spriteConfirmCurrency1, this.m_btnConfirm1.Entity);
 		this.m_lockedEntitiesManager.Lock(this.m_textConfirm1Price, this.m_btnConfirm1.Entity);
-		fixedPoint = this.m_spriteConfirmCurrency2.Width * this.m_spriteConfirmCurrency2.Scale;
-		fixedPoint2 = (FixedPoint)5 * Stage.FixNoStretch;
-		fixedPoint3 = this.m_textConfirm2Price.Width * this.m_textConfirm2Price.Scale;
-		fixedPoint4 = fixedPoint + fixedPoint2 + fixedPoint3;
+		fCurrencyIconWidth = this.m_spriteConfirmCurrency2.Width * this.m_spriteConfirmCurrency2.Scale;
+		fGap = (FixedPoint)5 * Stage.FixNoStretch;
+		fPriceWidth = this.m_textConfirm2Price.Width * this.m_textConfirm2Price.Scale;
+		fTotalWidth = fCurrencyIconWidth + fGap + fPriceWidth;
 		this.m_lockedEntitiesManager.Unlock(this.m_spriteConfirmCurrency2);
 		this.m_lockedEntitiesManager.Unlock(this.m_textConfirm2Price);
-		this.m_spriteConfirmCurrency2.CenterPos = this.m_btnConfirm2.Entity.CenterPos + new FixedVector2((fixedPoint - fixedPoint4) / (FixedPoint)2, (FixedPoint)0 * Stage.FixNoStretch);
-		this.m_textConfirm2Price.CenterPos = this.m_btnConfirm2.Entity.CenterPos + new FixedVector2((fixedPoint4 - fixedPoint3) / (FixedPoint)2, (FixedPoint)4 * Stage.FixNoStretch);
+		this.m_spriteConfirmCurrency2.CenterPos = this.m_btnConfirm2.Entity.CenterPos + new FixedVector2((fCurrencyIconWidth - fTotalWidth) / (FixedPoint)2, (FixedPoint)0 * Stage.FixNoStretch);
+		this.m_textConfirm2Price.CenterPos = this.m_btnConfirm2.Entity.CenterPos + new FixedVector2((fTotalWidth - fPriceWidth) / (FixedPoint)2, (FixedPoint)4 * Stage.FixNoStretch);
 		this.m_lockedEntitiesManager.Lock(this.m_spriteConfirmCurrency2, this.m_btnConfirm2.Entity);
 		this.m_lockedEntitiesManager.Lock(this.m_textConfirm2Price, this.m_btnConfirm2.Entity);
 	}
@@ -793,80 +793,80 @@ public class InGamePurchasePanel : Panel
 		// The close button is hidden and disabled every frame while in tutorial mode, so the
 		// player must pick a purchase.
 		this.BtnClose.SetAlphaForAllStates((FixedPoint)((!this.m_bTutorialMode) ? 1 : 0));
-		this.BtnClose.Active = ((!this.m_bTutorialMode) ? true : false);
-		FixedPoint fixedPoint = (FixedPoint)25f * Stage.FixX;
-		FixedPoint fixedPoint2 = (FixedPoint)3f * Stage.FixX;
-		FixedPoint fixedPoint3 = (FixedPoint)0;
-		FixedPoint fixedPoint4 = this.m_spriteIcon.Width * this.m_spriteIcon.Scale;
-		FixedPoint fixedPoint5 = (FixedPoint)0;
-		FixedPoint fixedPoint6 = (FixedPoint)0;
-		FixedPoint fixedPoint7 = (FixedPoint)0;
+		this.BtnClose.Active = (!this.m_bTutorialMode);
+		FixedPoint fMargin = (FixedPoint)25f * Stage.FixX;
+		FixedPoint fResCountGap = (FixedPoint)3f * Stage.FixX;
+		FixedPoint fHalfBgWidth = (FixedPoint)0;
+		FixedPoint fIconWidth = this.m_spriteIcon.Width * this.m_spriteIcon.Scale;
+		FixedPoint fNeedRowWidth = (FixedPoint)0;
+		FixedPoint fReasonRowWidth = (FixedPoint)0;
+		FixedPoint fContentWidth = (FixedPoint)0;
 		switch (this.m_ePanelType)
 		{
 		case InGamePurchasePanel.EPanelType.Item:
 		{
-			FixedPoint fixedPoint8 = this.m_textResourceInfo.GetWidth() * this.m_textResourceInfo.FontScale * this.m_textResourceInfo.OverallScale;
+			FixedPoint fInfoTextWidth = this.m_textResourceInfo.GetWidth() * this.m_textResourceInfo.FontScale * this.m_textResourceInfo.OverallScale;
 			// Background width = 2 margins + icon + 1 margin + text + 2 margins, where a margin is
 			// 25 × FixX. For example, with FixX = 1, an 80 px icon and a 200 px text, the width is
 			// 50 + 80 + 25 + 200 + 50 = 405.
-			this.SpritePanelBackground.Width = fixedPoint * (FixedPoint)2 + fixedPoint4 + fixedPoint + fixedPoint8 + fixedPoint * (FixedPoint)2;
+			this.SpritePanelBackground.Width = fMargin * (FixedPoint)2 + fIconWidth + fMargin + fInfoTextWidth + fMargin * (FixedPoint)2;
 			this.SpritePanelBackground.Height = (FixedPoint)200 * Stage.FixNoStretch;
-			fixedPoint3 = this.SpritePanelBackground.Width / (FixedPoint)2;
+			fHalfBgWidth = this.SpritePanelBackground.Width / (FixedPoint)2;
 			// The icon's left edge sits two margins in from the left edge of the background. The
 			// text is placed one margin to the right of the icon.
-			this.m_spriteIcon.CenterPos = this.SpritePanelBackground.CenterPos + new FixedVector2(-fixedPoint3 + fixedPoint * (FixedPoint)2 + fixedPoint4 / (FixedPoint)2, (FixedPoint)(-(FixedPoint)15) * Stage.FixNoStretch);
-			this.m_textResourceInfo.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fixedPoint4 / (FixedPoint)2 + fixedPoint, (FixedPoint)0 * Stage.FixNoStretch);
+			this.m_spriteIcon.CenterPos = this.SpritePanelBackground.CenterPos + new FixedVector2(-fHalfBgWidth + fMargin * (FixedPoint)2 + fIconWidth / (FixedPoint)2, (-(FixedPoint)15) * Stage.FixNoStretch);
+			this.m_textResourceInfo.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fIconWidth / (FixedPoint)2 + fMargin, (FixedPoint)0 * Stage.FixNoStretch);
 			break;
 		}
 		case InGamePurchasePanel.EPanelType.Resource:
 		{
-			FixedPoint fixedPoint9 = this.m_textResourceInfo.GetWidth() * this.m_textResourceInfo.FontScale * this.m_textResourceInfo.OverallScale;
-			this.SpritePanelBackground.Width = fixedPoint * (FixedPoint)2 + fixedPoint4 + fixedPoint + fixedPoint9 + fixedPoint * (FixedPoint)2;
+			FixedPoint fInfoTextWidth = this.m_textResourceInfo.GetWidth() * this.m_textResourceInfo.FontScale * this.m_textResourceInfo.OverallScale;
+			this.SpritePanelBackground.Width = fMargin * (FixedPoint)2 + fIconWidth + fMargin + fInfoTextWidth + fMargin * (FixedPoint)2;
 			this.SpritePanelBackground.Height = (FixedPoint)170 * Stage.FixNoStretch;
-			fixedPoint3 = this.SpritePanelBackground.Width / (FixedPoint)2;
-			this.m_spriteIcon.CenterPos = this.SpritePanelBackground.CenterPos + new FixedVector2(-fixedPoint3 + fixedPoint * (FixedPoint)2 + fixedPoint4 / (FixedPoint)2, (FixedPoint)(-(FixedPoint)20) * Stage.FixNoStretch);
-			this.m_textResourceInfo.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fixedPoint4 / (FixedPoint)2 + fixedPoint, (FixedPoint)0 * Stage.FixNoStretch);
+			fHalfBgWidth = this.SpritePanelBackground.Width / (FixedPoint)2;
+			this.m_spriteIcon.CenterPos = this.SpritePanelBackground.CenterPos + new FixedVector2(-fHalfBgWidth + fMargin * (FixedPoint)2 + fIconWidth / (FixedPoint)2, (-(FixedPoint)20) * Stage.FixNoStretch);
+			this.m_textResourceInfo.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fIconWidth / (FixedPoint)2 + fMargin, (FixedPoint)0 * Stage.FixNoStretch);
 			break;
 		}
 		case InGamePurchasePanel.EPanelType.ResourceForItem:
 		{
-			FixedPoint fixedPoint10 = this.m_textYouNeedAdditional.Width * this.m_textYouNeedAdditional.Scale;
-			FixedPoint fixedPoint11 = this.m_spriteResIcon.Width * this.m_spriteResIcon.Scale;
-			FixedPoint fixedPoint12 = this.m_textNeedResCount.Width * this.m_textNeedResCount.Scale;
-			FixedPoint fixedPoint13 = this.m_textNeedResReason.Width * this.m_textNeedResReason.Scale;
-			fixedPoint5 = fixedPoint10 + fixedPoint11 + fixedPoint2 + fixedPoint12;
-			fixedPoint6 = fixedPoint13;
+			FixedPoint fYouNeedWidth = this.m_textYouNeedAdditional.Width * this.m_textYouNeedAdditional.Scale;
+			FixedPoint fResIconWidth = this.m_spriteResIcon.Width * this.m_spriteResIcon.Scale;
+			FixedPoint fResCountWidth = this.m_textNeedResCount.Width * this.m_textNeedResCount.Scale;
+			FixedPoint fReasonTextWidth = this.m_textNeedResReason.Width * this.m_textNeedResReason.Scale;
+			fNeedRowWidth = fYouNeedWidth + fResIconWidth + fResCountGap + fResCountWidth;
+			fReasonRowWidth = fReasonTextWidth;
 			// The content column is as wide as the wider of the two rows: "You need [icon] N" and
 			// the reason line.
-			fixedPoint7 = ((fixedPoint5 <= fixedPoint6) ? fixedPoint6 : fixedPoint5);
-			this.SpritePanelBackground.Width = fixedPoint * (FixedPoint)2 + fixedPoint4 + fixedPoint + fixedPoint7 + fixedPoint * (FixedPoint)2;
+			fContentWidth = ((fNeedRowWidth <= fReasonRowWidth) ? fReasonRowWidth : fNeedRowWidth);
+			this.SpritePanelBackground.Width = fMargin * (FixedPoint)2 + fIconWidth + fMargin + fContentWidth + fMargin * (FixedPoint)2;
 			this.SpritePanelBackground.Height = (FixedPoint)170 * Stage.FixNoStretch;
-			fixedPoint3 = this.SpritePanelBackground.Width / (FixedPoint)2;
+			fHalfBgWidth = this.SpritePanelBackground.Width / (FixedPoint)2;
 			// Positions here use the panel's CenterPos, while the other modes use
 			// SpritePanelBackground.CenterPos.
-			this.m_spriteIcon.CenterPos = this.CenterPos + new FixedVector2(-fixedPoint3 + fixedPoint * (FixedPoint)2 + fixedPoint4 / (FixedPoint)2, (FixedPoint)(-(FixedPoint)20) * Stage.FixNoStretch);
-			this.m_textYouNeedAdditional.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fixedPoint4 / (FixedPoint)2 + fixedPoint + fixedPoint10 / (FixedPoint)2, (FixedPoint)(-(FixedPoint)15) * Stage.FixNoStretch);
+			this.m_spriteIcon.CenterPos = this.CenterPos + new FixedVector2(-fHalfBgWidth + fMargin * (FixedPoint)2 + fIconWidth / (FixedPoint)2, (-(FixedPoint)20) * Stage.FixNoStretch);
+			this.m_textYouNeedAdditional.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fIconWidth / (FixedPoint)2 + fMargin + fYouNeedWidth / (FixedPoint)2, (-(FixedPoint)15) * Stage.FixNoStretch);
 			// Each item is chained from the previous item's centre. Half widths are added on both
 			// sides so the items touch edge to edge. The resource icon is lowered 7 units and the
 			// count is raised 7 back, so the count lines up with the "You need" text.
-			this.m_spriteResIcon.CenterPos = this.m_textYouNeedAdditional.CenterPos + new FixedVector2(fixedPoint10 / (FixedPoint)2 + fixedPoint11 / (FixedPoint)2, (FixedPoint)(-(FixedPoint)7) * Stage.FixNoStretch);
-			this.m_textNeedResCount.CenterPos = this.m_spriteResIcon.CenterPos + new FixedVector2(fixedPoint11 / (FixedPoint)2 + fixedPoint2 + fixedPoint12 / (FixedPoint)2, (FixedPoint)7 * Stage.FixNoStretch);
-			this.m_textNeedResReason.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fixedPoint4 / (FixedPoint)2 + fixedPoint + fixedPoint13 / (FixedPoint)2, (FixedPoint)25 * Stage.FixNoStretch);
+			this.m_spriteResIcon.CenterPos = this.m_textYouNeedAdditional.CenterPos + new FixedVector2(fYouNeedWidth / (FixedPoint)2 + fResIconWidth / (FixedPoint)2, (-(FixedPoint)7) * Stage.FixNoStretch);
+			this.m_textNeedResCount.CenterPos = this.m_spriteResIcon.CenterPos + new FixedVector2(fResIconWidth / (FixedPoint)2 + fResCountGap + fResCountWidth / (FixedPoint)2, (FixedPoint)7 * Stage.FixNoStretch);
+			this.m_textNeedResReason.CenterPos = this.m_spriteIcon.CenterPos + new FixedVector2(fIconWidth / (FixedPoint)2 + fMargin + fReasonTextWidth / (FixedPoint)2, (FixedPoint)25 * Stage.FixNoStretch);
 			break;
 		}
 		}
 		// With both buttons shown they sit at ±¼ of the panel width. When already unlocked, button
 		// 1 is centred. Button 2 is still positioned but is invisible and inactive.
-		FixedPoint fixedPoint14 = (!this.m_bAlreadyUnlocked) ? (-this.SpritePanelBackground.Width / (FixedPoint)4) : ((FixedPoint)0);
-		this.m_btnConfirm1.SetPositionForAllStates(this.CenterPos + new FixedVector2(fixedPoint14, this.SpritePanelBackground.Height / (FixedPoint)2));
+		FixedPoint fBtn1OffsetX = (!this.m_bAlreadyUnlocked) ? (-this.SpritePanelBackground.Width / (FixedPoint)4) : ((FixedPoint)0);
+		this.m_btnConfirm1.SetPositionForAllStates(this.CenterPos + new FixedVector2(fBtn1OffsetX, this.SpritePanelBackground.Height / (FixedPoint)2));
 		this.m_btnConfirm1.UpdateSurface();
 		this.m_btnConfirm2.SetPositionForAllStates(this.CenterPos + new FixedVector2(this.SpritePanelBackground.Width / (FixedPoint)4, this.SpritePanelBackground.Height / (FixedPoint)2));
 		this.m_btnConfirm2.UpdateSurface();
 		// Each pack line or option label sits 30 units above its button. Only one of the two is
 		// visible, depending on the mode.
-		this.m_purchaseInfo1.CenterPos = this.m_btnConfirm1.Entity.CenterPos + new FixedVector2((FixedPoint)0, (FixedPoint)(-(FixedPoint)30) * Stage.FixNoStretch);
+		this.m_purchaseInfo1.CenterPos = this.m_btnConfirm1.Entity.CenterPos + new FixedVector2((FixedPoint)0, (-(FixedPoint)30) * Stage.FixNoStretch);
 		this.m_textPurchasePermanently.CenterPos = this.m_purchaseInfo1.CenterPos;
-		this.m_purchaseInfo2.CenterPos = this.m_btnConfirm2.Entity.CenterPos + new FixedVector2((FixedPoint)0, (FixedPoint)(-(FixedPoint)30) * Stage.FixNoStretch);
+		this.m_purchaseInfo2.CenterPos = this.m_btnConfirm2.Entity.CenterPos + new FixedVector2((FixedPoint)0, (-(FixedPoint)30) * Stage.FixNoStretch);
 		this.m_textPurchaseForOneBattle.CenterPos = this.m_purchaseInfo2.CenterPos;
 		// Must run after the buttons are moved, so the locked price texts and icons follow this
 		// frame's positions.
@@ -983,16 +983,16 @@ public class InGamePurchasePanel : Panel
 			set
 			{
 				this.m_vCenterPos = value;
-				FixedPoint fixedPoint = (FixedPoint)2f * Stage.FixX;
-				FixedPoint fixedPoint2 = this.m_textBuy.Width * this.m_textBuy.Scale;
-				FixedPoint fixedPoint3 = this.m_spriteIcon.Width * this.m_spriteIcon.Scale;
-				FixedPoint fixedPoint4 = this.m_textNumber.Width * this.m_textNumber.Scale;
+				FixedPoint fGap = (FixedPoint)2f * Stage.FixX;
+				FixedPoint fBuyTextWidth = this.m_textBuy.Width * this.m_textBuy.Scale;
+				FixedPoint fIconWidth = this.m_spriteIcon.Width * this.m_spriteIcon.Scale;
+				FixedPoint fNumberWidth = this.m_textNumber.Width * this.m_textNumber.Scale;
 				// Total row width is buy text + icon + 2 px gap + number. The icon is placed left
 				// of the number with the gap between them, and is lowered 3 units.
-				FixedPoint fixedPoint5 = fixedPoint2 + fixedPoint3 + fixedPoint + fixedPoint4;
-				this.m_textBuy.CenterPos = this.m_vCenterPos + new FixedVector2((fixedPoint2 - fixedPoint5) / (FixedPoint)2, (FixedPoint)0);
-				this.m_spriteIcon.CenterPos = this.m_vCenterPos + new FixedVector2((fixedPoint5 - fixedPoint3) / (FixedPoint)2 - fixedPoint4 - fixedPoint, (FixedPoint)(-(FixedPoint)3) * Stage.FixNoStretch);
-				this.m_textNumber.CenterPos = this.m_vCenterPos + new FixedVector2((fixedPoint5 - fixedPoint4) / (FixedPoint)2, (FixedPoint)0);
+				FixedPoint fTotalWidth = fBuyTextWidth + fIconWidth + fGap + fNumberWidth;
+				this.m_textBuy.CenterPos = this.m_vCenterPos + new FixedVector2((fBuyTextWidth - fTotalWidth) / (FixedPoint)2, (FixedPoint)0);
+				this.m_spriteIcon.CenterPos = this.m_vCenterPos + new FixedVector2((fTotalWidth - fIconWidth) / (FixedPoint)2 - fNumberWidth - fGap, (-(FixedPoint)3) * Stage.FixNoStretch);
+				this.m_textNumber.CenterPos = this.m_vCenterPos + new FixedVector2((fTotalWidth - fNumberWidth) / (FixedPoint)2, (FixedPoint)0);
 			}
 		}
 
