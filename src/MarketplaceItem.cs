@@ -336,12 +336,12 @@ public class MarketplaceItem
 		m_currentResource.Pay(m_eResource, m_nFinalPrice);
 		// A separate sprite carries the consumed picture towards vScreenPos. This leaves m_itemPic
 		// free to fade back in at its own slot.
-		Sprite2D sprite2D = m_world.Sprites.Create();
-		sprite2D.Texture = m_itemPic.Texture;
-		sprite2D.ResizeToTextureFixNoStretch();
-		sprite2D.Depth = m_itemPic.Depth;
-		sprite2D.CenterPos = m_itemPic.CenterPos;
-		ConsumedItem consumedItem = new ConsumedItem(sprite2D, m_itemPic.CenterPos, vScreenPos);
+		Sprite2D spriteConsumed = m_world.Sprites.Create();
+		spriteConsumed.Texture = m_itemPic.Texture;
+		spriteConsumed.ResizeToTextureFixNoStretch();
+		spriteConsumed.Depth = m_itemPic.Depth;
+		spriteConsumed.CenterPos = m_itemPic.CenterPos;
+		ConsumedItem consumedItem = new ConsumedItem(spriteConsumed, m_itemPic.CenterPos, vScreenPos);
 		m_marketplace.AddConsumedItem(consumedItem);
 	}
 
@@ -353,9 +353,9 @@ public class MarketplaceItem
 	{
 		if (m_battle != null)
 		{
-			bool flag = m_battle.BattleGUI.Marketplace.LockMarketplaceItems && !AvailableForTutorial;
-			bool flag2 = m_eState == EState.Normal || m_eState == EState.Respawn;
-			return !flag && flag2 && Available;
+			bool bLocked = m_battle.BattleGUI.Marketplace.LockMarketplaceItems && !AvailableForTutorial;
+			bool bGrabbableState = m_eState == EState.Normal || m_eState == EState.Respawn;
+			return !bLocked && bGrabbableState && Available;
 		}
 		return false;
 	}
@@ -459,33 +459,33 @@ public class MarketplaceItem
 			// match, the last one wins. If none match, the radius keeps its old value.
 			if (m_battle.Game.SharedState.Side == ESide.Order)
 			{
-				foreach (GameObject obj in m_battle.m_prfbOrderLevelObjs)
+				foreach (GameObject prfbLevelObj in m_battle.m_prfbOrderLevelObjs)
 				{
-					LevelObjData component = obj.GetComponent<LevelObjData>();
-					if (component == null)
+					LevelObjData levelObjData = prfbLevelObj.GetComponent<LevelObjData>();
+					if (levelObjData == null)
 					{
 						continue;
 					}
-					ELevelObj eLevelObj = component.m_levelObj;
+					ELevelObj eLevelObj = levelObjData.m_levelObj;
 					if (eLevelObj == Marketplace.GetLevelObjType(eItem))
 					{
-						m_fLevelObjRadius = component.m_radius;
+						m_fLevelObjRadius = levelObjData.m_radius;
 					}
 				}
 			}
 			else
 			{
-				foreach (GameObject obj2 in m_battle.m_prfbChaosLevelObjs)
+				foreach (GameObject prfbLevelObj in m_battle.m_prfbChaosLevelObjs)
 				{
-					LevelObjData component2 = obj2.GetComponent<LevelObjData>();
-					if (component2 == null)
+					LevelObjData levelObjData = prfbLevelObj.GetComponent<LevelObjData>();
+					if (levelObjData == null)
 					{
 						continue;
 					}
-					ELevelObj eLevelObj2 = component2.m_levelObj;
-					if (eLevelObj2 == Marketplace.GetLevelObjType(eItem))
+					ELevelObj eLevelObj = levelObjData.m_levelObj;
+					if (eLevelObj == Marketplace.GetLevelObjType(eItem))
 					{
-						m_fLevelObjRadius = component2.m_radius;
+						m_fLevelObjRadius = levelObjData.m_radius;
 					}
 				}
 			}
@@ -942,16 +942,16 @@ public class MarketplaceItem
 	/// </summary>
 	public void HorizontalMove(float fMovePx)
 	{
-		float num = (float)Global.Consts.UI.Marketplace.ItemPosToX - (float)Global.Consts.UI.Marketplace.ItemPosFromX;
-		float num2 = fMovePx / num;
-		m_fHorizontalPosition += num2;
+		float fTrackWidth = Global.Consts.UI.Marketplace.ItemPosToX - Global.Consts.UI.Marketplace.ItemPosFromX;
+		float fPositionDelta = fMovePx / fTrackWidth;
+		m_fHorizontalPosition += fPositionDelta;
 		// The position runs from 0 up to the total item spacing plus the open holes, so the strip
 		// wraps around like a ring. Values outside that range are folded back with Mathf.Repeat. A
 		// value exactly equal to the limit is left as it is.
-		float num3 = m_marketplace.ItemSpacingSum + m_marketplace.GetTotalHolesSize();
-		if (m_fHorizontalPosition < 0f || m_fHorizontalPosition > num3)
+		float fPositionLimit = m_marketplace.ItemSpacingSum + m_marketplace.GetTotalHolesSize();
+		if (m_fHorizontalPosition < 0f || m_fHorizontalPosition > fPositionLimit)
 		{
-			m_fHorizontalPosition = Mathf.Repeat(m_fHorizontalPosition, num3);
+			m_fHorizontalPosition = Mathf.Repeat(m_fHorizontalPosition, fPositionLimit);
 		}
 	}
 
@@ -961,15 +961,15 @@ public class MarketplaceItem
 	/// </summary>
 	public float GetItemPosX()
 	{
-		float num = (float)Global.Consts.UI.Marketplace.ItemPosToX - (float)Global.Consts.UI.Marketplace.ItemPosFromX;
-		float num2 = (float)Global.Consts.UI.Marketplace.ItemPosFromX + num * m_fHorizontalPosition;
-		return num2 * Stage.FixX.ToFloat();
+		float fTrackWidth = Global.Consts.UI.Marketplace.ItemPosToX - Global.Consts.UI.Marketplace.ItemPosFromX;
+		float fPosX = Global.Consts.UI.Marketplace.ItemPosFromX + fTrackWidth * m_fHorizontalPosition;
+		return fPosX * Stage.FixX.ToFloat();
 	}
 
 	public FixedPoint GetItemPosXUnscaled()
 	{
-		FixedPoint fixedPoint = Global.Consts.UI.Marketplace.ItemPosToX - Global.Consts.UI.Marketplace.ItemPosFromX;
-		return (FixedPoint)Global.Consts.UI.Marketplace.ItemPosFromX + fixedPoint * m_fHorizontalPosition;
+		FixedPoint fTrackWidth = Global.Consts.UI.Marketplace.ItemPosToX - Global.Consts.UI.Marketplace.ItemPosFromX;
+		return (FixedPoint)Global.Consts.UI.Marketplace.ItemPosFromX + fTrackWidth * m_fHorizontalPosition;
 	}
 
 	/// <summary>
@@ -980,28 +980,28 @@ public class MarketplaceItem
 	/// </summary>
 	public static FixedPoint GetItemPicPosY(FixedPoint fPosX, FixedPoint fMarketplaceOffsetY, bool bChaos)
 	{
-		FixedPoint fixedPoint = Global.Consts.UI.Marketplace.ItemPosToX - Global.Consts.UI.Marketplace.ItemPosFromX;
-		FixedPoint fixedPoint2 = (fPosX / Stage.FixX - Global.Consts.UI.Marketplace.ItemPosFromX) / fixedPoint;
+		FixedPoint fTrackWidth = Global.Consts.UI.Marketplace.ItemPosToX - Global.Consts.UI.Marketplace.ItemPosFromX;
+		FixedPoint fNormalisedPos = (fPosX / Stage.FixX - Global.Consts.UI.Marketplace.ItemPosFromX) / fTrackWidth;
 		if (bChaos)
 		{
 			// The Chaos strip shifts the arc's phase, so its highest point is not at the centre of
 			// the screen.
-			fixedPoint2 -= Global.Consts.UI.Marketplace.ChaosMarketplaceHorizontalPhaseOffset;
+			fNormalisedPos -= Global.Consts.UI.Marketplace.ChaosMarketplaceHorizontalPhaseOffset;
 		}
-		FixedPoint t = (0.5f - MathFixed.Abs(fixedPoint2 - 0.5f)) * 2;
-		FixedPoint t2 = 0.85f;
-		FixedPoint fixedPoint3 = 1 - t2 + t2 * t;
-		FixedPoint fixedPoint4 = MathFixed.Sin(fixedPoint3 * MathFixed.PI / (FixedPoint)2) * (FixedPoint)68;
+		FixedPoint t = (0.5f - MathFixed.Abs(fNormalisedPos - 0.5f)) * 2;
+		FixedPoint fBlendWeight = 0.85f;
+		FixedPoint fBlend = 1 - fBlendWeight + fBlendWeight * t;
+		FixedPoint fLift = MathFixed.Sin(fBlend * MathFixed.PI / (FixedPoint)2) * (FixedPoint)68;
 		// Screen Y grows downwards from ScreenHeight. Subtracting the lift raises the item above
 		// the bottom edge.
-		return Stage.ScreenHeight + fMarketplaceOffsetY - fixedPoint4 * Stage.FixNoStretch;
+		return Stage.ScreenHeight + fMarketplaceOffsetY - fLift * Stage.FixNoStretch;
 	}
 
 	protected FixedVector2 GetItemPicPos(FixedPoint fMarketplaceOffsetY)
 	{
-		FixedPoint fixedPoint = GetItemPosX();
-		FixedPoint fixedPoint2 = GetItemPicPosY(fixedPoint, fMarketplaceOffsetY, m_game.SharedState.Side == ESide.Chaos);
-		return new FixedVector2(fixedPoint, fixedPoint2);
+		FixedPoint fPosX = GetItemPosX();
+		FixedPoint fPosY = GetItemPicPosY(fPosX, fMarketplaceOffsetY, m_game.SharedState.Side == ESide.Chaos);
+		return new FixedVector2(fPosX, fPosY);
 	}
 
 	/// <summary>
@@ -1011,11 +1011,11 @@ public class MarketplaceItem
 	/// </summary>
 	public bool IsPointWithinItem(FixedPoint fMarketplaceOffsetY, int nX, int nY)
 	{
-		FixedVector2 fixedVector = GetItemPicPos(fMarketplaceOffsetY);
+		FixedVector2 vItemPicPos = GetItemPicPos(fMarketplaceOffsetY);
 		FixedVector2 vb = new FixedVector2(nX, nY);
-		FixedPoint fixedPoint = (fixedVector - vb).Magnitude();
-		FixedPoint fixedPoint2 = 48 * Global.Consts.UI.Marketplace.ItemSensitiveAreaMult * Stage.FixNoStretch;
-		return fixedPoint < fixedPoint2 || PriceTagPic.IsPointWithinArea(nX, nY);
+		FixedPoint fDistance = (vItemPicPos - vb).Magnitude();
+		FixedPoint fSensitiveRadius = 48 * Global.Consts.UI.Marketplace.ItemSensitiveAreaMult * Stage.FixNoStretch;
+		return fDistance < fSensitiveRadius || PriceTagPic.IsPointWithinArea(nX, nY);
 	}
 
 	protected FixedVector2 GetPriceTagPos(FixedPoint fMarketplaceOffsetY)
@@ -1027,12 +1027,12 @@ public class MarketplaceItem
 
 	protected FixedVector2 GetPriceTextPos(FixedPoint fMarketplaceOffsetY)
 	{
-		FixedVector2 zero = FixedVector2.zero;
+		FixedVector2 vTextOffset = FixedVector2.zero;
 		// The text offset from the tag depends on the side, because the two sides use different
 		// tag artwork.
-		zero = ((m_battle.Game.SharedState.Side != ESide.Order) ? new FixedVector2(-11f, 5f) : new FixedVector2(12f, 0));
-		zero *= Stage.FixNoStretch;
-		return GetPriceTagPos(fMarketplaceOffsetY) + zero;
+		vTextOffset = ((m_battle.Game.SharedState.Side != ESide.Order) ? new FixedVector2(-11f, 5f) : new FixedVector2(12f, 0));
+		vTextOffset *= Stage.FixNoStretch;
+		return GetPriceTagPos(fMarketplaceOffsetY) + vTextOffset;
 	}
 
 	public FixedPoint GetTextAlpha()
@@ -1046,8 +1046,7 @@ public class MarketplaceItem
 
 	public static int GetTier(EMarketplaceItem eItem)
 	{
-		int result = 1;
-		return result;
+		return 1;
 	}
 
 	/// <summary>
@@ -1083,8 +1082,8 @@ public class MarketplaceItem
 			{
 				while (enumerator.MoveNext())
 				{
-					LevelObjModel current = enumerator.Current;
-					if (current.Side == marketplaceItemSide)
+					LevelObjModel buildingPlace = enumerator.Current;
+					if (buildingPlace.Side == marketplaceItemSide)
 					{
 						m_bCanUseInMap = true;
 						return;
@@ -1099,9 +1098,9 @@ public class MarketplaceItem
 		}
 		// Otherwise the item is usable only if some existing object of this type is still below
 		// the level limit. If there are none, it is marked unusable.
-		foreach (LevelObjModel item in m_game.World.LevelObjs.List(levelObjType))
+		foreach (LevelObjModel levelObj in m_game.World.LevelObjs.List(levelObjType))
 		{
-			if (item.Soul.Level < nMaxLevel)
+			if (levelObj.Soul.Level < nMaxLevel)
 			{
 				m_bCanUseInMap = true;
 				return;
@@ -1116,18 +1115,18 @@ public class MarketplaceItem
 	/// </summary>
 	public void UpdateItemAvailability()
 	{
-		bool flag = m_eItemType == EMarketplaceItemType.Spell;
-		bool flag2 = m_eItemType == EMarketplaceItemType.Enchantment;
-		bool available = m_game.SharedState.ItemManager.GetItemData(m_eItem).Available;
+		bool bSpell = m_eItemType == EMarketplaceItemType.Spell;
+		bool bEnchantment = m_eItemType == EMarketplaceItemType.Enchantment;
+		bool bItemDataAvailable = m_game.SharedState.ItemManager.GetItemData(m_eItem).Available;
 		// A spell or enchantment whose data says it is available, but which is not in this
 		// battle's list, gets neither a tag nor a lock icon. It shows only the disabled picture.
-		m_bDisabledSpell = available && !m_bAvailable && (flag || flag2);
+		m_bDisabledSpell = bItemDataAvailable && !m_bAvailable && (bSpell || bEnchantment);
 		if (m_battle != null)
 		{
 			// Showing the entry as enabled requires it to be available, affordable, and either
 			// unlocked or a tutorial item. It must also be usable on the map.
-			bool flag3 = m_bAvailable && DoesPlayerHaveEnoughResourceToBuy() && (!m_battle.BattleGUI.Marketplace.LockMarketplaceItems || m_bAvailableForTutorial);
-			if (flag3 && m_bCanUseInMap)
+			bool bCanBuy = m_bAvailable && DoesPlayerHaveEnoughResourceToBuy() && (!m_battle.BattleGUI.Marketplace.LockMarketplaceItems || m_bAvailableForTutorial);
+			if (bCanBuy && m_bCanUseInMap)
 			{
 				m_itemPic.Texture = m_itemTexEnabled;
 				m_priceTagPic.Texture = m_priceTagTexEnabled;
@@ -1212,8 +1211,8 @@ public class MarketplaceItem
 			m_animationPhase.Increment(fDeltaTime, Global.Consts.UI.Marketplace.ItemFadeOutTime);
 			// The alpha falls as (1 − phase)². For example, it is 0.25 halfway through, so most of
 			// the fade happens early.
-			FixedPoint fixedPoint = m_animationPhase.InvValue * m_animationPhase.InvValue;
-			UpdateImages(fMarketplaceOffsetY, fixedPoint, fixedPoint);
+			FixedPoint fFadeAlpha = m_animationPhase.InvValue * m_animationPhase.InvValue;
+			UpdateImages(fMarketplaceOffsetY, fFadeAlpha, fFadeAlpha);
 			if (m_animationPhase.IsAtMax())
 			{
 				State = EState.Dead;
