@@ -37,9 +37,9 @@ public struct FixedRect
 		set { 
 			// Moving the min edge keeps the max edge in place: xMin from 2 to 3 with width 6 gives
 			// width 5, and xMax stays 8.
-			FixedPoint num = value - this.x;
-			this.width -= num;
-			this.x += num;
+			FixedPoint fDelta = value - this.x;
+			this.width -= fDelta;
+			this.x += fDelta;
 		}
 	}
 	
@@ -54,9 +54,9 @@ public struct FixedRect
 	public FixedPoint yMin {
 		get { return this.y; }
 		set { 
-			FixedPoint num = value - this.y;
-			this.height -= num;
-			this.y += num;
+			FixedPoint fDelta = value - this.y;
+			this.height -= fDelta;
+			this.y += fDelta;
 		}
 	}
 	
@@ -89,11 +89,11 @@ public struct FixedRect
 	public override int GetHashCode ()
 	{
 		// Hashes the same four fields that == compares, so equal rects hash equal.
-		int num = 0;
-		num ^= this.x.GetHashCode ();
-		num ^= this.y.GetHashCode ();
-		num ^= this.width.GetHashCode ();
-		return(num ^ this.height.GetHashCode ());
+		int nHash = 0;
+		nHash ^= this.x.GetHashCode ();
+		nHash ^= this.y.GetHashCode ();
+		nHash ^= this.width.GetHashCode ();
+		return(nHash ^ this.height.GetHashCode ());
 	}
 	
 	public static FixedRect MinMaxRect (FixedPoint left, FixedPoint top, FixedPoint right, FixedPoint bottom)

@@ -111,7 +111,7 @@ public class PurchasePanel : Panel
                 }
 
                 // The offer figure is three times the amount; for example, 500 gives "1500".
-                string strOffer = m_bTrippleOffer ? ((int)(nCurrencyCount * 3)).ToString() : string.Empty;
+                string strOffer = m_bTrippleOffer ? (nCurrencyCount * 3).ToString() : string.Empty;
                 // The "#" format leaves no decimals, so a price of 6 is shown as "¥6".
                 string strLastPrice = "¥" + priceCHN.ToString("#");
 
@@ -156,7 +156,7 @@ public class PurchasePanel : Panel
                                  Global.Consts.Campaign.PurchasePanel.DiamondSpecialTexts[i];
                 }
 
-                string strOffer = m_bTrippleOffer ? ((int)(nCurrencyCount * 3)).ToString() : string.Empty;
+                string strOffer = m_bTrippleOffer ? (nCurrencyCount * 3).ToString() : string.Empty;
                 string strLastPrice = "¥" + priceCHN.ToString("#");
 
                 PurchaseButton btnPurchase = new PurchaseButton(
@@ -805,17 +805,17 @@ public class PurchasePanel : Panel
             string filename = "/mnt/sdcard/";
             filename += "Currencies.bytes";
             #region
-            bool flag = false;
+            bool bLastEntry = false;
             string str = string.Empty;
 
             int tt = 0;
             int calcCheckSum = 0;
-            while (!flag)
+            while (!bLastEntry)
             {
                 string strSymbol = Game.AndroidWrappers.CallFn_getCurrencyData_Symbol(tt);
                 string strCode = Game.AndroidWrappers.CallFn_getCurrencyData_Code(tt);
 
-                flag = strCode.Length == 0 || strSymbol.Length == 0;
+                bLastEntry = strCode.Length == 0 || strSymbol.Length == 0;
 
                 Global.Log("Symbol : " + strSymbol + " Code : " + strCode);
                 str += ("\"" + strSymbol + "\"," + "\"" + strCode + "\"" + "\n");
@@ -824,7 +824,7 @@ public class PurchasePanel : Panel
 
                 foreach (var Char in strCode)
                     calcCheckSum += Char;
-                Debug.Log(flag);
+                Debug.Log(bLastEntry);
                 tt++;
             }
             str += (calcCheckSum.ToString() + "\n");
