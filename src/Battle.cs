@@ -833,7 +833,7 @@ public class Battle : Stage
 							// A warrior standing exactly on the cast point has no direction away
 							// from it, so it falls back to +X instead of normalising a zero
 							// vector.
-							FixedVector2 vAwayFromApplyCenter = ( warriorModel.Position != vPosition ) ? ( FixedVector2 ) ( ( FixedVector2 ) warriorModel.Position - ( FixedVector2 ) vPosition ).normalized : ( FixedVector2 ) new Vector2( 1.0f, 0.0f );
+							FixedVector2 vAwayFromApplyCenter = ( warriorModel.Position != vPosition ) ? ( ( FixedVector2 ) warriorModel.Position - ( FixedVector2 ) vPosition ).normalized : ( FixedVector2 ) new Vector2( 1.0f, 0.0f );
 							FixedVector2 vWaypointPos = ( FixedVector2 ) warriorModel.Position + vAwayFromApplyCenter * fStepBack;
 							warriorModel.Soul.SetWaypoint( new Waypoint( vWaypointPos, fReachDist ) );
 						}
@@ -1421,7 +1421,7 @@ public class Battle : Stage
 					// unchanged.
 					if ( arrSettings.Length == 1 )
 					{
-						if ( (EDayTime) arrSettings[0].StartingTime != EDayTime.Undefined )
+						if ( arrSettings[0].StartingTime != EDayTime.Undefined )
 						{
 							m_battleTime.CurrentDayTime = arrSettings[ 0 ].StartingTime;
 						}
@@ -3463,11 +3463,11 @@ public class Battle : Stage
 						// fallen. Example: with a reserve of 1 s and 0.5 s buffered, the remainder
 						// is 0.5, squared to 0.25, so the multiplier is a quarter of the way from
 						// 1 to the minimum.
-						if ( (FixedPoint) fMovieReserveTimeInSeconds <= (FixedPoint) m_fReservedMovieTime )
+						if ( fMovieReserveTimeInSeconds <= (FixedPoint) m_fReservedMovieTime )
 						{
 							// A reserve of 0.01 s or less counts as empty. This avoids dividing by
 							// a near-zero reserve and applies the full slowdown.
-							FixedPoint fPhysicsSpeedRmd = ( m_fReservedMovieTime <= 0.01f ) ? 1 : 1 - (FixedPoint) fMovieReserveTimeInSeconds / (FixedPoint) m_fReservedMovieTime;
+							FixedPoint fPhysicsSpeedRmd = ( m_fReservedMovieTime <= 0.01f ) ? 1 : 1 - fMovieReserveTimeInSeconds / (FixedPoint) m_fReservedMovieTime;
 							fPhysicsSpeedRmd *= fPhysicsSpeedRmd;
 
 							fPhysicsUpdateSpeedMult = MathFixed.Lerp( 1, Global.Consts.ActionServer.MinPhysicsSpeedTimeMult, fPhysicsSpeedRmd );
@@ -4132,7 +4132,7 @@ public class Battle : Stage
 		// The refund is cost × level × the sell multiplier × the health fraction, rounded, with a
 		// minimum of 1. Example: cost 100, level 2, multiplier 0.5 and half health give 50.
 		int nSellValue = Math.Max( 1, MathFixed.RoundToInt( fCost * building.Soul.Level * Global.Consts.Battle.LevelObjs.SellMult * fSellProc ) );
-		EBattleResource eResource = ( EBattleResource ) ( ( building.Side == ESide.Order ) ? EBattleResource.OrderFood : EBattleResource.ChaosFood );
+		EBattleResource eResource = ( ( building.Side == ESide.Order ) ? EBattleResource.OrderFood : EBattleResource.ChaosFood );
 
 		m_gameResourcesCurrent.IncrementTowardsMax( eResource, nSellValue );
 
