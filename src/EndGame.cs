@@ -409,8 +409,9 @@ public class EndGame : Stage
 			bool bNewMapWon = false;
 			if (Game.SharedState.Side == ESide.Order)
 			{
-				// Order compares MapNumber + 1 while Chaos compares MapNumber, so the two won-map
-				// counters advance under different conditions.
+				// Order's MapNumber is its battle marker less one (marker 0 is the tutorial), so its
+				// first map not yet won is WonOrderMaps - 1, and Chaos's is WonChaosMaps: each counter
+				// advances only when that map or a later one is won.
 				if (Game.SharedState.MapNumber + 1 >= Game.SharedState.WonOrderMaps)
 				{
 					Game.SharedState.WonOrderMaps++;
