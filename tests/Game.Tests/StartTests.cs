@@ -247,14 +247,7 @@ public class StartTests : IDisposable
 	[Fact]
 	public void GoldConfirmedUnderThePauseMenuLeavesTheBattlePaused()
 	{
-		StartNewPlayer();
-		FollowUpgradeGuide();
-		CloseShop();
-		SwitchSide();
-		Battle battle = StartFirstBattle();
-		RunFrames(100);
-		PressKey(KeyCode.Escape);
-		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+		Battle battle = PlayFirstChaosBattle();
 
 		// The back key, once the battle runs, opens the pause menu; gold for earlier achievements
 		// comes in meanwhile.
@@ -276,14 +269,7 @@ public class StartTests : IDisposable
 	[Fact]
 	public void ABuildingThatOverworkBringsDownWhileItIsBuiltStaysDown()
 	{
-		StartNewPlayer();
-		FollowUpgradeGuide();
-		CloseShop();
-		SwitchSide();
-		Battle battle = StartFirstBattle();
-		RunFrames(100);
-		PressKey(KeyCode.Escape);
-		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+		Battle battle = PlayFirstChaosBattle();
 
 		// A slaughterhouse on a free place of the player's side, overworked while it goes up.
 		LevelObjModel place = null;
@@ -308,6 +294,22 @@ public class StartTests : IDisposable
 		}
 		Assert.Equal(ELevelObjState.Collapsing, building.Soul.LevelObjState);
 		Assert.Equal(FixedPoint.Zero, building.HealthNow);
+	}
+
+	/// <summary>
+	/// A new player's first battle on the Chaos side, from the start: Play on its loading screen.
+	/// </summary>
+	private static Battle PlayFirstChaosBattle()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		SwitchSide();
+		Battle battle = StartFirstBattle();
+		RunFrames(100);
+		PressKey(KeyCode.Escape);
+		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
+		return battle;
 	}
 
 	/// <summary>
