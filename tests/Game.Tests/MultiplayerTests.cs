@@ -119,7 +119,7 @@ public class MultiplayerTests
 	}
 
 	[Fact]
-	public void ReceivingGoesOnAfterTheServersPortWasUnreachable()
+	public async Task ReceivingGoesOnAfterTheServersPortWasUnreachable()
 	{
 		// A port of this machine that nobody listens on yet.
 		UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -148,10 +148,10 @@ public class MultiplayerTests
 				}
 				return strLine;
 			});
-			bool bReturned = read.Wait(5000);
+			bool bReturned = await Task.WhenAny(read, Task.Delay(5000)) == read;
 			connection.Disconnect();
 			Assert.True(bReturned);
-			Assert.Equal("Paired", read.Result);
+			Assert.Equal("Paired", await read);
 		}
 	}
 
