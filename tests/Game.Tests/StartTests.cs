@@ -220,12 +220,7 @@ public class StartTests : IDisposable
 	[Fact]
 	public void TheSuperchargedOfferForAWarriorIsBoughtOnceAndTheBattleStarts()
 	{
-		StartNewPlayer();
-		FollowUpgradeGuide();
-		CloseShop();
-		SwitchSide();
-		Battle battle = StartFirstBattle();
-		RunFrames(100);
+		Battle battle = StartFirstChaosBattle();
 
 		// The loading screen's offer, as it comes up on a later map, for the goblins.
 		GetGame().SharedState.PlayerDiamonds.Inc(Global.Consts.Battle.SuperchargedOffer.CostDiamonds);
@@ -297,9 +292,9 @@ public class StartTests : IDisposable
 	}
 
 	/// <summary>
-	/// A new player's first battle on the Chaos side, from the start: Play on its loading screen.
+	/// A new player's first battle on the Chaos side, from the start, on its loading screen.
 	/// </summary>
-	private static Battle PlayFirstChaosBattle()
+	private static Battle StartFirstChaosBattle()
 	{
 		StartNewPlayer();
 		FollowUpgradeGuide();
@@ -307,6 +302,15 @@ public class StartTests : IDisposable
 		SwitchSide();
 		Battle battle = StartFirstBattle();
 		RunFrames(100);
+		return battle;
+	}
+
+	/// <summary>
+	/// That battle, with Play on its loading screen.
+	/// </summary>
+	private static Battle PlayFirstChaosBattle()
+	{
+		Battle battle = StartFirstChaosBattle();
 		PressKey(KeyCode.Escape);
 		Assert.True(RunUntil(() => battle.GameState == EGameState.Playing, 100));
 		return battle;
