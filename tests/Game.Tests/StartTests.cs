@@ -113,6 +113,10 @@ public class StartTests : IDisposable
 	public void AFirstStartPlaysTheTutorialBattleToItsEnd()
 	{
 		StartGame();
+		// The fights go the same way at each run: the Game seeds the engine's random numbers from
+		// the clock, and an object added to the tutorial's scene seeds them again after it.
+		Assert.True(RunUntil(() => Application.loadedLevelName == "TutorialOrderMap", 600));
+		new GameObject("FixedSeed").AddComponent<FixedSeed>();
 		Assert.True(RunUntil(() => GetStage() is Battle, 600));
 		Tutorial tutorial = ((Battle)GetStage()).Tutorial;
 		// The back key: Play on the loading screen, once its button has come in.
@@ -373,6 +377,18 @@ public class StartTests : IDisposable
 	}
 
 	/// <summary>
+	/// Seeds the engine's random numbers at its Start, which comes after the Starts of the objects
+	/// that were in the scene before it.
+	/// </summary>
+	private class FixedSeed : MonoBehaviour
+	{
+		private void Start()
+		{
+			UnityEngine.Random.seed = 1;
+		}
+	}
+
+	/// <summary>
 	/// A fresh install: the data folder without a save, and a new run of the program.
 	/// </summary>
 	internal static void NewInstall(string strDataFolder)
@@ -383,14 +399,16 @@ public class StartTests : IDisposable
 	}
 
 	/// <summary>
-	/// What a new run of the program starts with: the engine without objects, and the statics in
-	/// which the game keeps the state of a run (the Game's, the campaign map's guide for new
-	/// players, the server client's gifts, clock and address) as they were before any test ran.
+	/// What a new run of the program starts with: the engine without objects, the battle's random
+	/// source at its first seed, and the statics in which the game keeps the state of a run (the
+	/// Game's, the campaign map's guide for new players, the server client's gifts, clock and
+	/// address) as they were before any test ran.
 	/// The tests run many starts in one process.
 	/// </summary>
 	internal static void NewProcess()
 	{
 		EngineHost.Reset();
+		Global.NetRandom.Reset();
 		foreach (KeyValuePair<FieldInfo, object> firstValue in ms_dictFirstValues)
 		{
 			firstValue.Key.SetValue(null, firstValue.Value);
