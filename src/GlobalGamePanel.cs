@@ -361,8 +361,7 @@ public class GlobalGamePanel : Panel
                 // Offset is kept between the list top and the point where the last name is in the last row.
                 m_fOffsetFromTop += fStylusYOffsetDelta;
                 int nMinOffset = -Math.Max(0, strAllNames.Length - VisibleElementCount) * ElementHeight;
-                if (m_fOffsetFromTop.ToFloat() > 0) m_fOffsetFromTop = 0;
-                else if (m_fOffsetFromTop.ToFloat() < nMinOffset) m_fOffsetFromTop = nMinOffset;
+                m_fOffsetFromTop = MathFixed.Clamp(m_fOffsetFromTop, nMinOffset, 0);
 
 
             }
