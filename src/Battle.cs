@@ -3487,7 +3487,7 @@ public class Battle : Stage
 							fPhysicsUpdateSpeedMult = MathFixed.Lerp( 1, Global.Consts.ActionServer.MaxPhysicsSpeedTimeMult, fPhysicsSpeedRmd );
 						}
 
-						fPhysicsUpdateStepInSeconds *= fPhysicsUpdateSpeedMult;
+						fPhysicsUpdateStepInSeconds /= fPhysicsUpdateSpeedMult;
 					}
 
 					if ( m_bMultiplayer )
@@ -3552,10 +3552,10 @@ public class Battle : Stage
 					DisableAttackIfNoWarriorsLeft( ESide.Order );
 					DisableAttackIfNoWarriorsLeft( ESide.Chaos );
 
-					// Time is paid back using the speed-scaled step, while the simulation was
-					// advanced by the unscaled step. A multiplier above 1 therefore empties the
-					// accumulator faster and runs fewer steps per second of real time; a
-					// multiplier below 1 runs more.
+					// Time is paid back using the step divided by the speed multiplier, while the
+					// simulation was advanced by the unscaled step. A multiplier above 1 therefore
+					// empties the accumulator slower and runs more steps per second of real time;
+					// a multiplier below 1 runs fewer.
 					m_fPhysicsTime -= fPhysicsUpdateStepInSeconds;
 
 		

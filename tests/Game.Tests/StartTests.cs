@@ -295,6 +295,34 @@ public class StartTests : IDisposable
 		Assert.Equal(FixedPoint.Zero, building.HealthNow);
 	}
 
+	[Fact]
+	public void ADuelPlaysItsFramesSlowerWhileFewWaitSoThatAReserveBuildsUp()
+	{
+		StartNewPlayer();
+		FollowUpgradeGuide();
+		CloseShop();
+		// Multiplayer, Order; with no main server to name the action server, its buttons stay
+		// disabled, so the map loads the duel as they would have it do.
+		Tap(400, 425);
+		RunFrames(60);
+		Tap(280, 260);
+		RunFrames(60);
+		typeof(CampaignMap).GetMethod("LoadMultiplayerLevel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(GetStage(), null);
+		Assert.True(RunUntil(() => GetStage() is Battle, 600));
+		Battle battle = (Battle)GetStage();
+		Assert.True(battle.Multiplayer);
+
+		// Paired, as the ActionServer begins a match, with an opponent that has sent all its frames.
+		battle.LateInitEverythingForMultiplayer(GetGame().SharedState.ItemManager.GetDataString());
+		battle.NetworkManager.BeginMatch(ESide.Order);
+		battle.NetworkManager.ReceivedOpponentFrames("100000");
+		RunFrames(150);
+
+		// The local frames close at the clock's pace; while few of them wait, they are played
+		// more slowly than that, so a reserve of frames builds up.
+		Assert.True(battle.NetworkManager.GetMovieAvailableInSeconds() > (FixedPoint)0.3f);
+	}
+
 	/// <summary>
 	/// A new player's first battle on the Chaos side, from the start, on its loading screen.
 	/// </summary>
