@@ -1176,7 +1176,7 @@ public class Shop : Panel
 
 		// Offer banner state is only re-evaluated when the selection changes.
 		if (m_ePreviousSelectedItem != m_eSelectedItem) {
-			m_shopOffer = null;
+			m_shopOffer = m_stage.Game.SharedState.ShopOffers.GetShopOffer(m_eSelectedItem);
 			if (m_shopOffer != null && m_shopOffer.TimeValidUntil > DateTime.Now) {
 				m_spriteShopOfferBanner.Alpha = 1;
 				m_textShopOfferTimer.Alpha = 1;

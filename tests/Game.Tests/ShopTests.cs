@@ -78,6 +78,27 @@ public class ShopTests : IDisposable
 		Assert.False(shop.Visible);
 	}
 
+	[Fact]
+	public void AnOfferOnTheShownItemLowersThePriceThatItsUpgradeCosts()
+	{
+		StartTests.StartNewPlayer();
+		SharedState state = StartTests.GetGame().SharedState;
+		ShopOffer offer = new ShopOffer(50, DateTime.Now.AddHours(1), EMarketplaceItem.Building_Cottage, EShopOfferCurrency.Gold);
+		state.ShopOffers.Add(offer);
+		// The guide ends on the Cottage.
+		StartTests.FollowUpgradeGuide();
+		UpgradableItemData cottage = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Building_Cottage);
+		int nPrice = offer.GetDiscountedGoldPrice(cottage.Upgrades.GetStatPriceGold(EStatType.ProductionQuantity, 0));
+		Assert.True(nPrice < cottage.Upgrades.GetStatPriceGold(EStatType.ProductionQuantity, 0));
+		int nGold = state.PlayerGold.Get();
+
+		StartTests.ChooseStat(1);
+		StartTests.BuyWithGold();
+
+		Assert.Equal(nGold - nPrice, state.PlayerGold.Get());
+		Assert.Equal(1, cottage.GetStat(EStatType.ProductionQuantity).Level);
+	}
+
 	/// <summary>
 	/// A new player's first start up to the campaign map, where the guide opens the shop.
 	/// </summary>
