@@ -272,11 +272,15 @@ public class ButtonFactory
         button.State(Button.EStableState.Initial).Scale = (FixedPoint)1.1664001f;
         button.State(Button.EStableState.Initial).Alpha = (FixedPoint)0.4f;
 
-        // Alpha for Normal, FadedOut, Vanished and Selected is not reset here, so after
-        // DisableButton those states stay at 0.5.
+        // Normal, FadedOut, Vanished and Selected get back the full alpha of a new state.
+        button.State(Button.EStableState.Normal).Alpha = (FixedPoint)1f;
+        button.State(Button.EStableState.FadedOut).Alpha = (FixedPoint)1f;
+
         button.State(Button.EStableState.Vanished).Scale = (FixedPoint)1f;
+        button.State(Button.EStableState.Vanished).Alpha = (FixedPoint)1f;
 
         button.State(Button.EStableState.Selected).Scale = (FixedPoint)0.8649f;
+        button.State(Button.EStableState.Selected).Alpha = (FixedPoint)1f;
 
         button.State(Button.EStableState.Done).Scale = (FixedPoint)0.6889f;
         button.State(Button.EStableState.Done).Alpha = (FixedPoint)0.2f;
