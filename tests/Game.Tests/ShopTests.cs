@@ -88,8 +88,9 @@ public class ShopTests : IDisposable
 		// The guide ends on the Cottage.
 		StartTests.FollowUpgradeGuide();
 		UpgradableItemData cottage = (UpgradableItemData)state.ItemManager.GetItemData(EMarketplaceItem.Building_Cottage);
-		int nPrice = offer.GetDiscountedGoldPrice(cottage.Upgrades.GetStatPriceGold(EStatType.ProductionQuantity, 0));
-		Assert.True(nPrice < cottage.Upgrades.GetStatPriceGold(EStatType.ProductionQuantity, 0));
+		int nFullPrice = cottage.Upgrades.GetStatPriceGold(EStatType.ProductionQuantity, 0);
+		int nPrice = offer.GetDiscountedGoldPrice(nFullPrice);
+		Assert.True(nPrice < nFullPrice);
 		int nGold = state.PlayerGold.Get();
 
 		StartTests.ChooseStat(1);
